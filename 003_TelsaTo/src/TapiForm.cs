@@ -9,6 +9,7 @@ namespace TelsaTo
         public TapiForm()
         {
             // Connects to extension 20 through the named telephony driver.
+            pbxTapier = new PbxTapier();
             if (pbxTapier.Connect("20", "tspNEC", ""))
             {
 

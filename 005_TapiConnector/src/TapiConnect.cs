@@ -6,6 +6,10 @@ using System.Timers;
 using JulMar.Atapi;
 using PbxConnector.Connector;
 using System.Runtime.CompilerServices;
+using CallState = JulMar.Atapi.CallState;
+using CallOrigins = JulMar.Atapi.CallOrigins;
+using CallReasons = JulMar.Atapi.CallReasons;
+using Connector = PbxConnector.Connector;
 
 namespace TapiConnector
 {
@@ -128,7 +132,7 @@ namespace TapiConnector
 
         /// <summary>
         /// Classifies one queued event, merges it into the call history, and raises
-        /// NotifyOnCallChange only when the call reaches Disconnected.
+        /// NotifyOnCallChange for every change but Idle.
         /// </summary>
         private void StoreCallChange(CallStateEventArgs e)
         {
@@ -144,52 +148,52 @@ namespace TapiConnector
             // Events whose Tag holds an empty Guid are skipped and stay in the queue.
             if ((Guid)e.Call.Tag != Guid.Empty)
             {
-                CallDirection callDirection = CallDirection.Other;
+                CallDirection callDirection = CallDirection.None;
                 if (e.Call.CallOrigin == CallOrigins.Outbound)
-                    callDirection = CallDirection.Outbound;
+                    callDirection = CallDirection.Out;
 
                 // Insconming
                 if ((int)e.Call.CallOrigin == (int)CallOrigins.Inbound + (int)CallOrigins.External)
-                    callDirection = CallDirection.Incoming;
+                    callDirection = CallDirection.In;
 
                 if ((int)e.Call.CallOrigin == 130) //InComing
-                    callDirection = CallDirection.Incoming;
+                    callDirection = CallDirection.In;
 
                 if (e.Call.CallOrigin == CallOrigins.External)
-                    callDirection = CallDirection.Incoming;
+                    callDirection = CallDirection.In;
 
                 if ((int)e.Call.CallOrigin == (int)CallOrigins.Inbound)
-                    callDirection = CallDirection.Incoming;
+                    callDirection = CallDirection.In;
 
                 if (e.Call.CallOrigin == CallOrigins.Internal)
-                    callDirection = CallDirection.Incoming;
+                    callDirection = CallDirection.In;
 
                 // An inbound call going straight from Offering to Idle is marked as detected
                 // rather than as an incoming call.
                 if ((int) e.Call.CallOrigin == (int) CallOrigins.Inbound
                     && e.OldCallState == CallState.Offering && e.CallState == CallState.Idle)
-                    callDirection = CallDirection.IncomingDetected;                    
+                    callDirection = CallDirection.Aband;                    
 
 
-                CallType callType = CallType.Other;
+                CallType callType = CallType.ExternalCall;
                 // Incoming caller IDs of 1 to 4 characters count as internal phone calls; empty or
                 // longer IDs count as Other.
-                if (callDirection == CallDirection.Incoming && (e.Call.CallerId.Length > 4 || e.Call.CallerId.Length == 0))
+                if (callDirection == CallDirection.In && (e.Call.CallerId.Length > 4 || e.Call.CallerId.Length == 0))
                 {
-                    callType = CallType.Other;
+                    callType = CallType.ExternalCall;
                 }
-                else if (callDirection == CallDirection.Incoming && !(e.Call.CallerId.Length > 4))
+                else if (callDirection == CallDirection.In && !(e.Call.CallerId.Length > 4))
                 {
-                    callType = CallType.Phone;
+                    callType = CallType.InternalCall;
                 }
 
-                if (callDirection == CallDirection.Outbound && (e.Call.CallerId.Length > 4 || e.Call.CalledId.Length == 0))
+                if (callDirection == CallDirection.Out && (e.Call.CallerId.Length > 4 || e.Call.CalledId.Length == 0))
                 {
-                    callType = CallType.Other;
+                    callType = CallType.ExternalCall;
                 }
-                else if (callDirection == CallDirection.Outbound && !(e.Call.CalledId.Length > 4))
+                else if (callDirection == CallDirection.Out && !(e.Call.CalledId.Length > 4))
                 {
-                    callType = CallType.Phone;
+                    callType = CallType.InternalCall;
                 }
 
                 // The raw IDs are kept if trimming fails.
@@ -213,16 +217,16 @@ namespace TapiConnector
                     CalleeName = e.Call.CalledName,
                     CallerId = callerId,
                     CallerName = e.Call.CallerName,
-                    CallOrigins = e.Call.CallOrigin,
-                    CallState = e.CallState,
-                    CallReasons = e.Call.CallReason,
-                    PrevCallState = e.OldCallState,
+                    CallOrigins = (Connector.CallOrigins)e.Call.CallOrigin,
+                    CallState = (Connector.CallState)e.CallState,
+                    CallReasons = (Connector.CallReasons)e.Call.CallReason,
+                    PrevCallState = (Connector.CallState)e.OldCallState,
                     CallDirection = callDirection,
                     CallType = callType
                 });
 
-                // Only a transition into Disconnected is reported to listeners.
-                if (returnEvent != null && returnEvent.CallState != CallState.Idle && returnEvent.CallState == CallState.Disconnected)
+                // Every change but Idle is reported to listeners.
+                if (returnEvent != null && returnEvent.CallState != Connector.CallState.Idle)
                 {
                     OnCallStatus(new CallStatus
                     {
@@ -273,9 +277,9 @@ namespace TapiConnector
                         CalleeName = e.Call.CalledName,
                         CallerId = e.Call.CallerId,
                         CallerName = e.Call.CallerName,
-                        CallOrigins = e.Call.CallOrigin,
-                        CallState = e.Call.CallState,
-                        CallReasons = e.Call.CallReason
+                        CallOrigins = (Connector.CallOrigins)e.Call.CallOrigin,
+                        CallState = (Connector.CallState)e.Call.CallState,
+                        CallReasons = (Connector.CallReasons)e.Call.CallReason
 
                     });
 

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("PbxConnector.Connector")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+75926444a1cd99b0e7850bf77d4834d2f9a02ebf")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+25dfab60de7e16933907809d8f97a1894d39cde4")]
 [assembly: System.Reflection.AssemblyProductAttribute("PbxConnector.Connector")]
 [assembly: System.Reflection.AssemblyTitleAttribute("PbxConnector.Connector")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
