@@ -1,14 +1,39 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Forms;
+using Lanrivo;
+using TelsaTo;
+using TelsaTo.Forms.CallMonitor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
     /// <summary>
-    /// What the tests share: the TAPI stand-in's lines and waiting for work done on other threads.
+    /// What the tests share: the TAPI stand-in's lines, one UI thread for every WinForms test (with a
+    /// helper that answers the add-in's message boxes), and the ERP stand-in loading the add-in.
     /// </summary>
     public static class Harness
     {
+        private static Control uiHost;
+
+        /// <summary>
+        /// The texts of the message boxes shown so far.
+        /// </summary>
+        public static readonly List<string> Messages = new List<string>();
+
+        /// <summary>
+        /// How the helper answers the next message boxes.
+        /// </summary>
+        public static DialogResult Answer = DialogResult.OK;
+
         public static void UseTapiLines()
         {
             Environment.SetEnvironmentVariable("TAPI_LINES", "201,202");
@@ -20,8 +45,136 @@ namespace Tests
             while (!done())
             {
                 if (clock.ElapsedMilliseconds > milliseconds) throw new TimeoutException("The wait timed out");
+                if (uiHost != null && !uiHost.InvokeRequired) Application.DoEvents();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>
+        /// Runs the test's body on the UI thread, where the add-in's forms and timers live.
+        /// </summary>
+        public static void OnUiThread(Action body)
+        {
+            if (uiHost == null) StartUiThread();
+            Exception error = null;
+            uiHost.Invoke((MethodInvoker)(() =>
+            {
+                try { Answer = DialogResult.OK; body(); }
+                catch (Exception e) { error = e; }
+            }));
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        private static void StartUiThread()
+        {
+            UseTapiLines();
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                var host = new Control();
+                host.CreateControl();
+                var answerer = new System.Windows.Forms.Timer { Interval = 50 };
+                answerer.Tick += (s, e) => AnswerMessageBoxes();
+                answerer.Start();
+                uiHost = host;
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        private static void AnswerMessageBoxes()
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                box.DialogResult = Answer;
+            }
+        }
+
+        public static T OpenForm<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().LastOrDefault();
+        }
+
+        /// <summary>
+        /// The balloon that the tray icon shows now, if any.
+        /// </summary>
+        public static Form Balloon()
+        {
+            return Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "BalloonWindow" && f.Visible);
+        }
+
+        /// <summary>
+        /// Clicks on a form's own handler, for events that no public member can raise.
+        /// </summary>
+        public static void Raise(object target, string handler, params object[] args)
+        {
+            target.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+    }
+
+    /// <summary>
+    /// The ERP stand-in as the host of the add-in: a new company database, log-in, and loading TelsaTo.dll,
+    /// which runs S1Init as the ERP does.
+    /// </summary>
+    public static class Erp
+    {
+        private static readonly string folder = Path.GetDirectoryName(typeof(Erp).Assembly.Location);
+
+        private static readonly List<Startup> started = new List<Startup>();
+
+        static Erp()
+        {
+            XSupport.InitInterop(0, Path.Combine(folder, "LanrivoErp.dll"));
+            // Tray icons left to the finalizer would reach the display after it has closed.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Harness.OnUiThread(() => started.ForEach(startup => startup.notify.Dispose()));
+        }
+
+        /// <summary>
+        /// A connection file for a new, empty database.
+        /// </summary>
+        public static string NewCompany()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "erp-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string xco = Path.Combine(dir, "erp.xco");
+            File.WriteAllText(xco, "DATABASE=erp.db\nUSERID=7\nUSERNAME=tester\nCOMPANY=1000\nSERIALNUM=01102030405060\n");
+            return xco;
+        }
+
+        public static XSupport LogIn(string xco)
+        {
+            XSupport support = XSupport.GetSupport(xco, "", "");
+            support.LoadAssembly(Path.Combine(folder, "TelsaTo.dll"));
+            started.Add(Startup.s1);
+            return support;
+        }
+
+        /// <summary>
+        /// A company whose PC has a station on the line given, started; the tables come from a first start.
+        /// </summary>
+        public static XSupport Start(string line = "201", string accessCode = "0")
+        {
+            string xco = NewCompany();
+            XSupport support = LogIn(xco);
+            support.ExecuteSQL("INSERT INTO CCCPBXEXT(PC, EXT, ACCESSCODE, ABANDS, MONITOR) VALUES(:1, :2, :3, :4, :5)",
+                Environment.MachineName, line, accessCode, 0, 0);
+            return LogIn(xco);
+        }
+
+        /// <summary>
+        /// What a licensed start leaves: the call timer on, S1Init.startup set and the extension monitor.
+        /// </summary>
+        public static Startup Licensed()
+        {
+            Startup startup = Startup.s1;
+            startup.CallTimerStatus(true);
+            S1Init.startup = startup;
+            startup.extMonitor = new ExtMonitor(startup);
+            return startup;
         }
     }
 }

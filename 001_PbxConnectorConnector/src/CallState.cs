@@ -16,7 +16,8 @@ namespace PbxConnector.Connector
         Unknown = 16,
         Unavailable = 32,
         Conference = 64,
-        Inbound = 128
+        Inbound = 128,
+        IVR = 256
     }
 
     [Flags]
@@ -38,7 +39,8 @@ namespace PbxConnector.Connector
         Intrude = 4096,
         Parked = 8192,
         CampedOn = 16384,
-        RouteRequest = 32768
+        RouteRequest = 32768,
+        NumberIdentified = 65536
     }
 
     /// <summary>
@@ -64,7 +66,16 @@ namespace PbxConnector.Connector
         OnHoldPendingConference = 4096,
         OnHoldPendingTransfer = 8192,
         Disconnected = 16384,
-        Unknown = 32768
+        Unknown = 32768,
+        RemoteHold = 65536,
+        ReOrigin = 131072,
+        CallInit = 262144,
+        ConferenceEstablished = 524288,
+        NumberIdentified = 1048576,
+        ConferenceHeld = 2097152,
+        ConferenceDropped = 4194304,
+        StopTone = 8388608,
+        Missed = 16777216
     }
 
 

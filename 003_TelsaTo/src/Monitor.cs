@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using TelsaTo.Services.S1Data;
 using Newtonsoft.Json;
 using PbxConnector.Connector;
+using TelsaTo.Forms;
 
 namespace TelsaTo
 {
@@ -792,8 +793,8 @@ namespace TelsaTo
             {
                 PhoneCall phoneCall = s.pbxConnector.PhoneCalls.First(c => c.Guid == _sCall.Guid);
                 phoneCall.EndTime = DateTime.Now;
-                phoneCall.CallState = CallState.CS_IDLE;
-                phoneCall.PrevCallState = CallState.CS_CONNECTED;
+                phoneCall.CallState = CallState.Disconnected;
+                phoneCall.PrevCallState = CallState.Connected;
                 lblLineStatus.Text = "Idle";
                 s.callEventList.Add(new CallStatus() { PhoneCall = phoneCall, CallDirection = phoneCall.CallDirection, CallState = phoneCall.CallState });
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using Lanrivo;
 using System.Windows.Forms;
 using TapiConnector;
+using TelsaTo.Forms;
 using TelsaTo.Migrations;
 
 namespace TelsaTo
@@ -59,6 +60,18 @@ namespace TelsaTo
                 // Upgrades run after the three tables exist, with VERSION telling the migration
                 // which release is installed.
                 Migration migration = new Migration(VERSION, XSupport);
+
+                // This PC's station row names the line; a PC without one starts with no extension.
+                xSupport = XSupport;
+                Company = XSupport.ConnectionInfo.CompanyId;
+                XTable station = TapiSettings.ReadStation(XSupport);
+                bool hasStation = station.Count > 0;
+                extention = hasStation ? station[0, "EXT"].ToString() : "";
+                accessCode = hasStation ? station[0, "ACCESSCODE"].ToString() : "";
+                Abands = hasStation && station[0, "ABANDS"].ToString().ToInt() == 1;
+                screenMonitor = hasStation ? station[0, "MONITOR"].ToString().ToInt() : 0;
+                tapiConnect = new TapiConnect();
+                startup = new Startup(xSupport, Company, extention, accessCode, screenMonitor, Abands);
             }
             catch (Exception ex)
             {

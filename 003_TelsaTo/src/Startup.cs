@@ -149,7 +149,7 @@ namespace TelsaTo
         }
         private void GlobalSettings_Click(object sender, EventArgs e)
         {
-            GblSettings gblSettings = new GblSettings(appValues);
+            GlobalSettings gblSettings = new GlobalSettings(appValues);
             gblSettings.Show();
         }
 
@@ -237,8 +237,7 @@ namespace TelsaTo
                 MessageBox.Show("Δεν έχετε δικαίωμα χρήσης νεότερης έκδοσης πέρα απο την προηγούμενη που έιχατε ή δεν έχετε βάλει σωστά το κλειδι στις παραμέτρους!!" +
                                  appValues.LicenceStatus.ValidUntil.ToString(), "PbxTapier");
                 callTimer.Enabled = false;
-                GblSettings gblSettings = new GblSettings(appValues);
-                gblSettings.Show();
+                GlobalSettings_Click(this, EventArgs.Empty);
             }
             else
                 switch (appValues.LicenceStatus.LicenceType)
@@ -671,18 +670,18 @@ namespace TelsaTo
                     {
                         switch (sCall.CallState)
                         {
-                            case CallState.OnHook:
+                            case CallState.Disconnected:
                                 SOACTION.Current[appValues.CallActionDefField] = (appValues.CallActionOnClose.ToLanrivoVal());
                                 OnCallActionChange(new CallEventsArgs()
                                 {
-                                    CallDirection = CallDirection.Inbound,
+                                    CallDirection = CallDirection.In,
                                     Guid = sCall.Guid,
                                     Caller = sCall.TraderPhone,
                                     Called = "ended"
                                 });
                                 InsertRecord(sCall);
                                 break;
-                            case CallState.Offered:
+                            case CallState.Offering:
                                 break;
                             case CallState.Accepted:
                                 break;
@@ -706,7 +705,7 @@ namespace TelsaTo
                                 SOACTION.Current[appValues.CallActionDefField] = (appValues.CallActionOnConnect.ToLanrivoVal());
                                 OnCallActionChange(new CallEventsArgs()
                                 {
-                                    CallDirection = CallDirection.Inbound,
+                                    CallDirection = CallDirection.In,
                                     Guid = sCall.Guid,
                                     Caller = sCall.TraderPhone,
                                     Called = "connected"
@@ -718,11 +717,11 @@ namespace TelsaTo
 
                                 break;
 
-                            case CallState.LocalHold:
+                            case CallState.OnHold:
                                 SOACTION.Current[appValues.CallActionDefField] = (appValues.CallActionOnHold.ToLanrivoVal());
                                 OnCallActionChange(new CallEventsArgs()
                                 {
-                                    CallDirection = CallDirection.Inbound,
+                                    CallDirection = CallDirection.In,
                                     Guid = sCall.Guid,
                                     Caller = sCall.TraderPhone,
                                     Called = "hold"
@@ -760,11 +759,11 @@ namespace TelsaTo
                     }
                     else
                     {
-                        if (sCall.CallState == CallState.OnHook) InsertRecord(sCall);
+                        if (sCall.CallState == CallState.Disconnected) InsertRecord(sCall);
                     }
                     #endregion
 
-                    if (sCall.TaskReminder && sCall.LanrivoCallType == SIT_TYPE.INBOUND && String.IsNullOrEmpty(appValues.CallObjSeries))
+                    if (sCall.TaskReminder && sCall.LanrivoCallType == LanrivoEnum.LanrivoCallType.JustCall && String.IsNullOrEmpty(appValues.CallObjSeries))
                     {
 
                         VACTRMND.Current["HASREMIND"] = 1;
@@ -908,7 +907,7 @@ namespace TelsaTo
 
                 if (currentCall == null)
                 {
-                    if (callStatus.PhoneCall.CallState == CallState.OnHook ||
+                    if (callStatus.PhoneCall.CallState == CallState.Disconnected ||
                         callStatus.PhoneCall.CallState == CallState.Missed)
                     {
                         callEventList.Remove(callStatus);
@@ -917,8 +916,8 @@ namespace TelsaTo
                     var tradera = new List<Trader>();
                     var sCallTemp = new SCall();
 
-                    if (callStatus.PhoneCall.CallDirection == CallDirection.Outbound
-                        && callStatus.PhoneCall.CallType == CallType.EXTERNAL)
+                    if (callStatus.PhoneCall.CallDirection == CallDirection.Out
+                        && callStatus.PhoneCall.CallType == CallType.ExternalCall)
                     {
                         sCallTemp.Guid = callStatus.PhoneCall.Guid;
                         tradera = GetTraders(callStatus.CalledId);
@@ -935,8 +934,8 @@ namespace TelsaTo
                         sCallTemp.CallIndex = CallIndex;
                         ShowTheMonitor(sCallTemp);
                     }
-                    if (callStatus.PhoneCall.CallDirection == CallDirection.Inbound
-                        && callStatus.PhoneCall.CallType == CallType.EXTERNAL)
+                    if (callStatus.PhoneCall.CallDirection == CallDirection.In
+                        && callStatus.PhoneCall.CallType == CallType.ExternalCall)
                     {
                         sCallTemp.Guid = callStatus.PhoneCall.Guid;
                         tradera = GetTraders(callStatus.CallerId);
@@ -954,8 +953,8 @@ namespace TelsaTo
                         ShowTheMonitor(sCallTemp);
                     }
                     //for internal calls
-                    if (callStatus.PhoneCall.CallDirection == CallDirection.Inbound
-                        && callStatus.PhoneCall.CallType == CallType.INTERNAL)
+                    if (callStatus.PhoneCall.CallDirection == CallDirection.In
+                        && callStatus.PhoneCall.CallType == CallType.InternalCall)
                     {
                         sCallTemp.Guid = callStatus.PhoneCall.Guid;
                         tradera.Add(new Trader()
@@ -980,8 +979,8 @@ namespace TelsaTo
                         ShowTheMonitor(sCallTemp);
                     }
 
-                    if (callStatus.PhoneCall.CallDirection == CallDirection.Outbound
-                        && callStatus.PhoneCall.CallType == CallType.INTERNAL)
+                    if (callStatus.PhoneCall.CallDirection == CallDirection.Out
+                        && callStatus.PhoneCall.CallType == CallType.InternalCall)
                     {
                         sCallTemp.Guid = callStatus.PhoneCall.Guid;
                         tradera.Add(new Trader()
@@ -1008,7 +1007,7 @@ namespace TelsaTo
 
                     //Pass current call to CCC
                     if (sCallTemp.CallState == CallState.Connected &&
-                        ((callStatus.PhoneCall.PrevCallState != CallState.LocalHold)
+                        ((callStatus.PhoneCall.PrevCallState != CallState.OnHold)
                          && callStatus.PhoneCall.PrevCallState != CallState.RemoteHold))
                     {
                         sCallTemp.StartTime = DateTime.Now;
@@ -1023,7 +1022,7 @@ namespace TelsaTo
                 {
                     currentCall.CallState = callStatus.CallState;
                     if (currentCall.CallState == CallState.Connected &&
-                        ((callStatus.PhoneCall.PrevCallState != CallState.LocalHold) &&
+                        ((callStatus.PhoneCall.PrevCallState != CallState.OnHold) &&
                          callStatus.PhoneCall.PrevCallState != CallState.RemoteHold))
                     {
                         currentCall.StartTime = DateTime.Now;
@@ -1031,7 +1030,7 @@ namespace TelsaTo
                     if (appValues.CallActionsEnable)
                     {
                         if (currentCall.CallState == CallState.Connected ||
-                            currentCall.CallState == CallState.LocalHold ||
+                            currentCall.CallState == CallState.OnHold ||
                             currentCall.CallState == CallState.RemoteHold)
                         {
                             currentCall.SoCallID = InsertCall(currentCall);
@@ -1082,7 +1081,7 @@ namespace TelsaTo
                     }
 
                     CallIndex = currentCall.CallIndex;
-                    if (currentCall.CallState == CallState.OnHook)
+                    if (currentCall.CallState == CallState.Disconnected)
                     {
                         var sCallCopy = sCalls.Find(
                                 c => c.Guid == currentCall.Guid);
@@ -1090,8 +1089,8 @@ namespace TelsaTo
                         {
                             if (appValues.CallActionsEnable)
                             {
-                                if (sCallCopy.CallState == CallState.OnHook ||
-                                    currentCall.CallState == CallState.LocalHold ||
+                                if (sCallCopy.CallState == CallState.Disconnected ||
+                                    currentCall.CallState == CallState.OnHold ||
                                     currentCall.CallState == CallState.RemoteHold)
                                     sCallCopy.SoCallID = InsertCall(sCallCopy);
                             }
@@ -1116,9 +1115,9 @@ namespace TelsaTo
                                 {
                                     //InternalCall
                                     if (!appValues.DontStoreInternalCalls &&
-                                        callStatus.PhoneCall.CallType == CallType.INTERNAL)
+                                        callStatus.PhoneCall.CallType == CallType.InternalCall)
                                         sCallCopy.SoCallID = InsertCall(sCallCopy);
-                                    else if (callStatus.PhoneCall.CallType != CallType.INTERNAL)
+                                    else if (callStatus.PhoneCall.CallType != CallType.InternalCall)
                                         sCallCopy.SoCallID = InsertCall(sCallCopy);
                                 }
                             }
@@ -1130,9 +1129,9 @@ namespace TelsaTo
                             if (sCallCopy.StartTime.Year == 1 && sCallCopy.Dir == 1)
                             {
                                 if (callStatus.PhoneCall.PrevCallState == CallState.ConferenceHeld &&
-                                    callStatus.PhoneCall.CallDirection == CallDirection.Outbound
+                                    callStatus.PhoneCall.CallDirection == CallDirection.Out
                                     && appValues.KeepAbandOutCalls
-                                    && callStatus.PhoneCall.CallType != CallType.INTERNAL
+                                    && callStatus.PhoneCall.CallType != CallType.InternalCall
                                     )
                                 {
                                     if (sCallCopy.StartTime.Year == 1) sCallCopy.StartTime = sCallCopy.Stamp;
@@ -1145,8 +1144,8 @@ namespace TelsaTo
 
                             if (sCallCopy.StartTime.Year == 1 && sCallCopy.Dir == 0)
                             {
-                                if (callStatus.PhoneCall.PrevCallState == CallState.Offered &&
-                                    callStatus.PhoneCall.CallDirection == CallDirection.Inbound
+                                if (callStatus.PhoneCall.PrevCallState == CallState.Offering &&
+                                    callStatus.PhoneCall.CallDirection == CallDirection.In
                                     && Abands
                                     && callStatus.PhoneCall.CallOrigins == CallOrigins.IVR
                                     )

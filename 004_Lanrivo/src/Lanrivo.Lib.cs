@@ -191,7 +191,17 @@ namespace Lanrivo
             Assembly amodule = Assembly.LoadFrom(modulename);
             if (amodule != null)
             {
-                Type[] attrs = amodule.GetTypes();
+                Type[] attrs;
+                try
+                {
+                    attrs = amodule.GetTypes();
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    // Types whose base lives in an assembly that this runtime lacks (WPF windows under
+                    // Mono) cannot load; the others still can.
+                    attrs = Array.FindAll(ex.Types, t => t != null);
+                }
                 for (int cnt = 0; cnt < attrs.Length; cnt++)
                 {
                     // Among TXCode subclasses, only one named "S1Init" (case ignored) is created
@@ -333,7 +343,7 @@ namespace Lanrivo
             int xo;
             fixed (char* pm = modulename)
             {
-                Invoke(XFunctions.XSupport_CreateModule, (int)pm, (int)&xo, 0);
+                Invoke(XFunctions.XSupport_CreateModule, (nint)pm, (nint)(&xo), 0);
             }
             // A module not already registered is wrapped but not added to XModules.
             return GetModuleFromHandle(xo, true, true);
@@ -347,9 +357,9 @@ namespace Lanrivo
             prm[3] = value3;
         }
 
-        string StrResultCall(XFunctions disp, int prm0, int prm1, int prm2 = 0, int prm3 = 0)
+        string StrResultCall(XFunctions disp, nint prm0, nint prm1, nint prm2 = 0, nint prm3 = 0)
         {
-            int[] iparams = { prm0, prm1, prm2, prm3 };
+            nint[] iparams = { prm0, prm1, prm2, prm3 };
             return XInterop.StrResultCall(Handle, disp, iparams);
         }
 
@@ -363,7 +373,7 @@ namespace Lanrivo
             fixed (char* ptre = editor)
             fixed (char* ptrt = text)
             {
-                return StrResultCall(XFunctions.XSupport_GetEditorData, (int)ptre, (int)ptrt);
+                return StrResultCall(XFunctions.XSupport_GetEditorData, (nint)ptre, (nint)ptrt);
             }
         }
 
@@ -372,7 +382,7 @@ namespace Lanrivo
             int ret;
             fixed (char* pa = a, pb = b)
             {
-                XInterop.Invoke((int)pa, XFunctions.CompareEncoded, (int)pb, (int)&ret, 0);
+                XInterop.Invoke((nint)pa, XFunctions.CompareEncoded, (nint)pb, (nint)(&ret), 0);
             }
             return ret != 0;
         }
@@ -382,7 +392,7 @@ namespace Lanrivo
             int objptr = 0;
             fixed (char* pm = aname)
             {
-                Invoke(XFunctions.XSupport_GetStockObj, (int)pm, autocreate ? 1 : 0, (int)&objptr);
+                Invoke(XFunctions.XSupport_GetStockObj, (nint)pm, autocreate ? 1 : 0, (nint)(&objptr));
             }
             // Zero from the host means no object by that name; a new wrapper is created on every
             // call.
@@ -394,7 +404,7 @@ namespace Lanrivo
             int adt, sDt;
             // Dates cross the boundary as OLE Automation doubles passed by address.
             Double sDouble = adate.ToOADate();
-            Invoke(XFunctions.XSupport_GetYearPeriod, (int)&sDouble, (int)&adt, (int)&sDt);
+            Invoke(XFunctions.XSupport_GetYearPeriod, (nint)(&sDouble), (nint)(&adt), (nint)(&sDt));
             if (adt != 0)
             {
                 year = adt;
@@ -413,7 +423,7 @@ namespace Lanrivo
         public unsafe void SetLoginDate(DateTime date, int mode)
         {
             Double sDouble = date.ToOADate();
-            Invoke(XFunctions.XSupport_SetLoginDate, (int)&sDouble, mode, 0);
+            Invoke(XFunctions.XSupport_SetLoginDate, (nint)(&sDouble), mode, 0);
         }
 
         public void XError(int listno, int err, int errtype)
@@ -426,7 +436,7 @@ namespace Lanrivo
             long sft;
             fixed (char* pt = tablename)
             {
-                Invoke(XFunctions.XSupport_GetMemoryTable, (int)pt, forced ? 1 : 0, (int)(&sft));
+                Invoke(XFunctions.XSupport_GetMemoryTable, (nint)pt, forced ? 1 : 0, (nint)(&sft));
             }
             // The host fills the 64-bit table reference; zero means the table was not found.
             return sft == 0 ? null : new XTable(sft, false, enc);
@@ -448,7 +458,7 @@ namespace Lanrivo
                 handleval = 0;
             fixed (char* pm = command)
             {
-                Invoke(XFunctions.XSupport_ExecS1Command, (int)pm, handleval, (int)(&result));
+                Invoke(XFunctions.XSupport_ExecS1Command, (nint)pm, handleval, (nint)(&result));
             }
             return result;
         }
@@ -463,7 +473,7 @@ namespace Lanrivo
             int item;
             fixed (char* pm = itemname)
             {
-                Invoke(XFunctions.XSupport_GetResource, (int)restype, (int)pm, (int)&item);
+                Invoke(XFunctions.XSupport_GetResource, (int)restype, (nint)pm, (nint)(&item));
             }
             return new IntPtr(item);
         }
@@ -476,7 +486,7 @@ namespace Lanrivo
             {
                 fixed (char* a = context, b = op, c = prms)
                 {
-                    int[] iparams = { (int)a, (int)b, (int)c, (int)&outbuff };
+                    nint[] iparams = { (nint)a, (nint)b, (nint)c, (nint)(&outbuff) };
                     result = XInterop.StrResultCall(0, XFunctions.XSupport_WebRequest, iparams);
                 }
             }
@@ -495,7 +505,7 @@ namespace Lanrivo
             string result;
             fixed (char* a = request)
             {
-                int[] iparams = { (int)a, (int)&outbuff };
+                nint[] iparams = { (nint)a, (nint)(&outbuff) };
                 result = XInterop.StrResultCall(handle, XFunctions.XSupport_CallWebService, iparams);
             }
             contenttype = XInterop.GetAndReleaseString(outbuff);
@@ -610,7 +620,7 @@ namespace Lanrivo
             int objptr = 0;
             // XSupport_Operations selects the operation by the third argument; the code numbers in
             // these methods must match the host's.
-            Invoke(XFunctions.XSupport_Operations, 0, (int)&objptr, 0);
+            Invoke(XFunctions.XSupport_Operations, 0, (nint)(&objptr), 0);
             return objptr;
         }
 
@@ -618,7 +628,7 @@ namespace Lanrivo
         {
             fixed (char* pm = message)
             {
-                Invoke(XFunctions.XSupport_Operations, (int)pm, 0, 1);
+                Invoke(XFunctions.XSupport_Operations, (nint)pm, 0, 1);
             }
         }
 
@@ -627,7 +637,7 @@ namespace Lanrivo
             fixed (char* pm = message)
                 try
                 {
-                    Invoke(XFunctions.XSupport_Operations, (int)pm, 0, 2);
+                    Invoke(XFunctions.XSupport_Operations, (nint)pm, 0, 2);
                 }
                 catch
                 {
@@ -645,14 +655,14 @@ namespace Lanrivo
         public unsafe int ConnectionStatus()
         {
             int objptr = 0;
-            Invoke(XFunctions.XSupport_Operations, 0, (int)&objptr, 11);
+            Invoke(XFunctions.XSupport_Operations, 0, (nint)(&objptr), 11);
             return objptr;
         }
 
         public unsafe bool CheckModule(int module)
         {
             int retval = 0;
-            Invoke(XFunctions.XSupport_Operations, (int)&module, (int)&retval, 14);
+            Invoke(XFunctions.XSupport_Operations, (nint)(&module), (nint)(&retval), 14);
             return retval == 1;
         }
 
@@ -661,7 +671,7 @@ namespace Lanrivo
             int retval = 0;
             fixed (char* pm = jobname)
             {
-                Invoke(XFunctions.XSupport_Operations, (int)pm, (int)&retval, 18);
+                Invoke(XFunctions.XSupport_Operations, (nint)pm, (nint)(&retval), 18);
             }
             return retval == 1;
         }
@@ -674,7 +684,7 @@ namespace Lanrivo
             {
                 fixed (char* pm = name)
                 {
-                    Invoke(XFunctions.XSupport_Operations, (int)pm, (int)&text, 21);
+                    Invoke(XFunctions.XSupport_Operations, (nint)pm, (nint)(&text), 21);
                     // The host allocates the text; finally frees it even if building the string
                     // throws.
                     s = new string(text);
@@ -729,7 +739,7 @@ namespace Lanrivo
             int result;
             fixed (char* pm = command)
             {
-                result = Invoke(XFunctions.XSupport_CreateEmbeddedForm, (int)pm, control.Handle.ToInt32(), (int)&hform);
+                result = Invoke(XFunctions.XSupport_CreateEmbeddedForm, (nint)pm, control.Handle.ToInt32(), (nint)(&hform));
             }
             // Only a positive host form handle gets a module wrapper registered with this
             // instance.
@@ -746,7 +756,7 @@ namespace Lanrivo
             int result;
             fixed (char* pm = command)
             {
-                result = Invoke(XFunctions.XSupport_CreateEmbeddedForm, (int)pm, control.Handle.ToInt32(), 0);
+                result = Invoke(XFunctions.XSupport_CreateEmbeddedForm, (nint)pm, control.Handle.ToInt32(), 0);
             }
             return result;
         }
@@ -762,7 +772,7 @@ namespace Lanrivo
             string result;
             fixed (char* a=request, b=url)
             {
-                int[] iparams = { (int)b, (int)a, (int)&outbuff };
+                nint[] iparams = { (nint)b, (nint)a, (nint)(&outbuff) };
                 result = XInterop.StrResultCall(handle, XFunctions.XSupport_CallWebServiceExt, iparams);
             }
             contenttype = XInterop.GetAndReleaseString(outbuff);
@@ -771,7 +781,7 @@ namespace Lanrivo
 
         public string GetAgentInfo()
         {
-            int[]iparams = { 0, 0, 0 };
+            nint[]iparams = { 0, 0, 0 };
             return XInterop.StrResultCall(handle, XFunctions.XSupport_GetAgentInfo, iparams);
         }
 
@@ -875,7 +885,7 @@ namespace Lanrivo
             get
             {
                 int objptr;
-                databuf.Invoke(XFunctions.TDataSet_Ops, 1, (Int32)&objptr, 0);
+                databuf.Invoke(XFunctions.TDataSet_Ops, 1, (nint)(&objptr), 0);
                 // The host counts records from 1 while this property exposes them from 0, so a
                 // host position of 5 reads back as 4; a value of zero or below is returned
                 // unchanged.

@@ -1,5 +1,5 @@
 using System;
-using PbxConnector;
+using Connector = PbxConnector.Connector;
 
 namespace TelsaTo.Events
 {

@@ -1,7 +1,7 @@
 using Lanrivo;
 using System;
 using System.Linq;
-using System.Windows;
+using System.Windows.Forms;
 
 namespace TelsaTo.Migrations
 {

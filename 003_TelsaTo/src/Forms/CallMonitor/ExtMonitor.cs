@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using TelsaTo.Events;
-using TelsaTo.Services.ExecutionService;
 
 namespace TelsaTo.Forms.CallMonitor
 {

@@ -1,4 +1,4 @@
-using PbxConnector;
+using Connector = PbxConnector.Connector;
 
 namespace TelsaTo.Services.Helpers
 {

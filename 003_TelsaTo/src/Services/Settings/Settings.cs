@@ -1,11 +1,10 @@
-using Creator.Classes;
 using Newtonsoft.Json;
 using Lanrivo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Windows;
+using System.Windows.Forms;
 using TelsaTo.Domain;
 using TelsaTo.Services.Licence;
 
@@ -190,8 +189,7 @@ namespace TelsaTo.Services.Settings
 
 
 
-                var rets = _xSupport.ExecuteSQL(sqlSaveExtraData, new object[]
-                                           { ooo });
+                var rets = _xSupport.ExecuteSQL(sqlSaveExtraData, ooo);
 
                 LicenceStatus.LicenceKey = LicenceKey;
  
