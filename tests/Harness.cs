@@ -51,6 +51,20 @@ namespace Tests
         }
 
         /// <summary>
+        /// Lets the UI thread work for a while.
+        /// </summary>
+        public static void Pump(int milliseconds)
+        {
+            var clock = Stopwatch.StartNew();
+            WaitUntil(() => clock.ElapsedMilliseconds >= milliseconds, milliseconds + 1000);
+        }
+
+        public static void CloseBalloon()
+        {
+            Balloon()?.Close();
+        }
+
+        /// <summary>
         /// Runs the test's body on the UI thread, where the add-in's forms and timers live.
         /// </summary>
         public static void OnUiThread(Action body)

@@ -47,15 +47,17 @@ namespace TelsaTo
             button.Text = "Call";
             button.Width = 12;
             button.Height = 65;
+            userCallControl.callButton.Click += new EventHandler(Button_Click);
         }
 
         /// <summary>
         /// Dials the whole VARCHAR02 text, commas included, not a single entry picked from the
-        /// menu.
+        /// menu; a blank value dials nothing.
         /// </summary>
         private void Button_Click(object sender, EventArgs e)
         {
-            Startup.s1.pbxConnector.MakeCall(calls.Current["VARCHAR02"].ToString());
+            if (!String.IsNullOrWhiteSpace(calls.Current["VARCHAR02"].ToString()))
+                Startup.s1.pbxConnector.MakeCall(calls.Current["VARCHAR02"].ToString());
         }
 
         private void NameChanged(object Sender, XEventArgs e)

@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using JulMar.Atapi;
+using Lanrivo;
+using LanrivoErp;
+using TelsaTo;
+using TelsaTo.Forms.CallMonitor;
+using Xunit;
+
+namespace Tests
+{
+    public class CallTests
+    {
+        private static TapiLine Line(string name = "201")
+        {
+            return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == name);
+        }
+
+        private static int AddCustomer(XSupport support, string name, string phone)
+        {
+            support.ExecuteSQL("INSERT INTO TRDR(COMPANY, SODTYPE, CODE, NAME, PHONE01) VALUES(:1, :2, :3, :4, :5)", 1000, 13, "C-" + name, name, phone);
+            return Convert.ToInt32(support.SQL("SELECT TRDR FROM TRDR WHERE NAME = :1", name));
+        }
+
+        private static Monitor PopupShowing(Startup startup, string status)
+        {
+            Harness.WaitUntil(() => startup.monitor.Any(m => m.Visible && m.lblLineStatus.Text == status));
+            return startup.monitor.First(m => m.Visible && m.lblLineStatus.Text == status);
+        }
+
+        [Fact]
+        public void AnOfferedCallPopsUpWithTheTradersAndContactsThatHoldTheNumber()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                AddCustomer(support, "Alpha SA", "2101234567");
+                support.ExecuteSQL("INSERT INTO PRSN(COMPANY, NAME, NAME2, PHONE1) VALUES(:1, :2, :3, :4)", 1000, "Papas", "Nikos", "2101234567");
+
+                Line().Offer("2101234567", "Alpha");
+
+                Monitor popup = PopupShowing(startup, "Offering");
+                Assert.Equal("2101234567\nAlpha SA", popup.lblTrader.Text);
+                Assert.Equal(new[] { "Alpha SA", "Nikos Papas" },
+                    popup.dataGridViewTraders.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()).ToArray());
+            });
+        }
+
+        [Fact]
+        public void AnUnknownAHiddenAndAnInternalCallerAreNamedSo()
+        {
+            Harness.OnUiThread(() =>
+            {
+                Erp.Start();
+                Startup startup = Erp.Licensed();
+
+                Line().Offer("2109999999", "");
+                Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 1);
+                Line().Offer("", "");
+                Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 2);
+                Line().Offer("21", "Reception", CallOrigins.Internal);
+                Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 3);
+
+                Assert.Equal(new[] { "2109999999\nΑγνωστος", "\nΑπόκρυψη αριθμού", "21\nReception" },
+                    startup.monitor.Take(3).Select(m => m.lblTrader.Text).ToArray());
+            });
+        }
+
+        [Fact]
+        public void HangingUpAnAnsweredCallLogsItAndWritesItsCrmAction()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                int trdr = AddCustomer(support, "Alpha SA", "2101234567");
+
+                TapiCall call = Line().Offer("2101234567", "Alpha");
+                PopupShowing(startup, "Offering");
+                call.Answer();
+                PopupShowing(startup, "Connected");
+                call.HangUp();
+                Harness.WaitUntil(() => startup.sCalls.Count == 0);
+
+                XTable logged = support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS");
+                Assert.Equal(1, logged.Count);
+                Assert.Equal("In", logged[0, "DIRECTION"]);
+                Assert.Equal("2101234567", logged[0, "PHONE"]);
+                Assert.Equal("Alpha SA", logged[0, "CLIP"]);
+                Assert.Equal("201", logged[0, "EXT"]);
+                Assert.Equal(trdr, Convert.ToInt32(logged[0, "TRDR"]));
+                Assert.Equal(1000, Convert.ToInt32(logged[0, "COMPANY"]));
+                XTable action = support.GetSQLDataSet("SELECT * FROM SOACTION");
+                Assert.Equal(1, action.Count);
+                Assert.Equal(1001, Convert.ToInt32(action[0, "SERIES"]));
+                Assert.Equal(trdr, Convert.ToInt32(action[0, "TRDR"]));
+                Assert.Equal("2101234567", action[0, "VARCHAR02"]);
+            });
+        }
+
+        [Fact]
+        public void ThePopupsCommandsReachTheErpAndTheKillButtonEndsAStuckCall()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                int trdr = AddCustomer(support, "Alpha SA", "2101234567");
+                Line().Offer("2101234567", "Alpha").Answer();
+                Monitor popup = PopupShowing(startup, "Connected");
+
+                popup.dataGridViewTraders.ContextMenuStrip.Items["OpenContact"].PerformClick();
+                Assert.Equal("CUSTOMER[AUTOLOCATE=" + trdr + ",STYLE=MODELESS]", ErpHost.Commands.Last());
+
+                Harness.Raise(popup, "lblLineStatus_DoubleClick", popup.lblLineStatus, EventArgs.Empty);
+                Assert.Contains("CallState  :Connected", Clipboard.GetText());
+
+                Harness.Answer = DialogResult.Yes;
+                ((Button)popup.Controls["btnKillCall"]).PerformClick();
+                Harness.WaitUntil(() => startup.sCalls.Count == 0);
+                Assert.Equal(1, support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS").Count);
+            });
+        }
+
+        [Fact]
+        public void ACopiedNumberThatPassesTheFilterIsOfferedAndDialledFromTheBalloon()
+        {
+            Harness.OnUiThread(() =>
+            {
+                Erp.Start();
+                Startup startup = Erp.Licensed();
+                startup.appValues.UserSettings.CliboardDialer = true;
+                Harness.CloseBalloon();
+
+                Clipboard.SetText("210-123");
+                Harness.Pump(1500);
+                Assert.Null(Harness.Balloon());
+
+                Clipboard.SetText("210-123.4567");
+                Harness.WaitUntil(() => Harness.Balloon()?.Text == "2101234567");
+                Harness.Raise(Harness.Balloon(), "HandleMouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+
+                Harness.WaitUntil(() => Line().Addresses[0].Calls.Length == 1);
+                Assert.Equal("02101234567", Line().Addresses[0].Calls[0].CalledId);
+            });
+        }
+
+        [Fact]
+        public void ADueReminderOfTheUserShowsItsBalloon()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                support.ExecuteSQL("INSERT INTO SOCOMMAND(SOEXECUSER, SOEXECUTED, NEXECDATE, SOVAL) VALUES(:1, :2, :3, :4)",
+                    7, 0, DateTime.Now.AddMinutes(-5), "Call Alpha back");
+                startup.appValues.UserSettings.Reminds = true;
+                startup.appValues.UserSettings.RemindDelay = 1;
+                Harness.CloseBalloon();
+
+                Harness.WaitUntil(() => Harness.Balloon()?.Text == "Call Alpha back", 65000);
+            });
+        }
+
+        [Fact]
+        public void TheExtensionMonitorListsConnectedAndHeldCallsUntilTheyEnd()
+        {
+            Harness.OnUiThread(() =>
+            {
+                Erp.Start();
+                Startup startup = Erp.Licensed();
+                startup.appValues.CallActionsEnable = true;
+                startup.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Show Monitor").PerformClick();
+                Func<string[]> lines = () => startup.extMonitor.Controls.OfType<MonitorLine>().Select(m => m.lblCalled.Text).ToArray();
+
+                TapiCall call = Line().Offer("2101234567", "Alpha");
+                call.Answer();
+                Harness.WaitUntil(() => lines().SequenceEqual(new[] { "connected" }));
+                call.Hold();
+                Harness.WaitUntil(() => lines().SequenceEqual(new[] { "hold" }));
+                call.HangUp();
+                Harness.WaitUntil(() => lines().Length == 0);
+            });
+        }
+    }
+}
