@@ -34,6 +34,30 @@ namespace Tests
         /// </summary>
         public static DialogResult Answer = DialogResult.OK;
 
+        private static readonly List<object> timed = new List<object>();
+
+        static Harness()
+        {
+            // At the end, the connectors' timers stop and the tray icons go, so that neither is cut off
+            // while the process shuts down.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+            {
+                foreach (object owner in timed)
+                    foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+                        (field.GetValue(owner) as System.Timers.Timer)?.Stop();
+                OnUiThread(() => timed.OfType<Startup>().ToList().ForEach(startup => startup.notify.Dispose()));
+            };
+        }
+
+        /// <summary>
+        /// Keeps an object whose timers are stopped when the tests end.
+        /// </summary>
+        public static T Track<T>(T owner)
+        {
+            timed.Add(owner);
+            return owner;
+        }
+
         public static void UseTapiLines()
         {
             Environment.SetEnvironmentVariable("TAPI_LINES", "201,202");
@@ -138,13 +162,9 @@ namespace Tests
     {
         private static readonly string folder = Path.GetDirectoryName(typeof(Erp).Assembly.Location);
 
-        private static readonly List<Startup> started = new List<Startup>();
-
         static Erp()
         {
             XSupport.InitInterop(0, Path.Combine(folder, "LanrivoErp.dll"));
-            // Tray icons left to the finalizer would reach the display after it has closed.
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Harness.OnUiThread(() => started.ForEach(startup => startup.notify.Dispose()));
         }
 
         /// <summary>
@@ -163,7 +183,8 @@ namespace Tests
         {
             XSupport support = XSupport.GetSupport(xco, "", "");
             support.LoadAssembly(Path.Combine(folder, "TelsaTo.dll"));
-            started.Add(Startup.s1);
+            Harness.Track(Startup.s1);
+            Harness.Track(S1Init.tapiConnect);
             return support;
         }
 

@@ -20,7 +20,7 @@ namespace Tests
         [Fact]
         public void AnIncomingCallIsReportedStepByStepWithItsHistory()
         {
-            var connect = new TapiConnect();
+            var connect = Harness.Track(new TapiConnect());
             Assert.True(connect.Connect("201", "0"));
             var reported = new List<CallStatus>();
             connect.NotifyOnCallChange += (s, e) => { lock (reported) reported.Add(e); };
@@ -44,7 +44,7 @@ namespace Tests
         [Fact]
         public void AShortCallerIdIsAnInternalCall()
         {
-            var connect = new TapiConnect();
+            var connect = Harness.Track(new TapiConnect());
             connect.Connect("201", "0");
             connect.AvailableLines.First(l => l.Name == "201").Offer("21", "Desk", JulMar.Atapi.CallOrigins.Internal);
 
@@ -55,7 +55,7 @@ namespace Tests
         [Fact]
         public void MakeCallDialsTheAccessCodeAndTheNumberUpToItsFirstSpace()
         {
-            var connect = new TapiConnect();
+            var connect = Harness.Track(new TapiConnect());
             connect.Connect("202", "0");
 
             connect.MakeCall("2101234567 office");
@@ -67,7 +67,7 @@ namespace Tests
         [Fact]
         public void ConnectRefusesAnEmptyOrUnknownExtension()
         {
-            var connect = new TapiConnect();
+            var connect = Harness.Track(new TapiConnect());
             Assert.False(connect.Connect("", "0"));
             Assert.False(connect.Connect("999", "0"));
         }
@@ -75,7 +75,7 @@ namespace Tests
         [Fact]
         public void PbxTapierPublishesStateChangesInOrderAndClosesTheCallWhenIdle()
         {
-            var tapier = new PbxTapier();
+            var tapier = Harness.Track(new PbxTapier());
             tapier.Connect("202", "tsp", "0");
             var published = new List<CallStatusEventsArgs>();
             var closed = new List<ClosedCall>();
