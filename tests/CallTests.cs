@@ -17,12 +17,6 @@ namespace Tests
             return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == name);
         }
 
-        private static int AddCustomer(XSupport support, string name, string phone)
-        {
-            support.ExecuteSQL("INSERT INTO TRDR(COMPANY, SODTYPE, CODE, NAME, PHONE01) VALUES(:1, :2, :3, :4, :5)", 1000, 13, "C-" + name, name, phone);
-            return Convert.ToInt32(support.SQL("SELECT TRDR FROM TRDR WHERE NAME = :1", name));
-        }
-
         private static Monitor PopupShowing(Startup startup, string status)
         {
             Harness.WaitUntil(() => startup.monitor.Any(m => m.Visible && m.lblLineStatus.Text == status));
@@ -36,7 +30,7 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
-                AddCustomer(support, "Alpha SA", "2101234567");
+                Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
                 support.ExecuteSQL("INSERT INTO PRSN(COMPANY, NAME, NAME2, PHONE1) VALUES(:1, :2, :3, :4)", 1000, "Papas", "Nikos", "2101234567");
 
                 Line().Offer("2101234567", "Alpha");
@@ -75,7 +69,7 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
-                int trdr = AddCustomer(support, "Alpha SA", "2101234567");
+                int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
 
                 TapiCall call = Line().Offer("2101234567", "Alpha");
                 PopupShowing(startup, "Offering");
@@ -107,7 +101,7 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
-                int trdr = AddCustomer(support, "Alpha SA", "2101234567");
+                int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
                 Line().Offer("2101234567", "Alpha").Answer();
                 Monitor popup = PopupShowing(startup, "Connected");
 

@@ -17,13 +17,6 @@ namespace Tests
             return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Addresses[0];
         }
 
-        private static int Insert(XSupport support, string table, string key, string columns, params object[] values)
-        {
-            support.ExecuteSQL("INSERT INTO " + table + "(" + columns + ") VALUES(" +
-                string.Join(", ", values.Select((v, i) => ":" + (i + 1))) + ")", values);
-            return Convert.ToInt32(support.SQL("SELECT MAX(" + key + ") FROM " + table));
-        }
-
         private static string[] Menu(UserCallControl control)
         {
             return control.cms.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
@@ -36,8 +29,8 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Erp.Licensed();
-                int alpha = Insert(support, "TRDR", "TRDR", "COMPANY, SODTYPE, NAME, PHONE01, PHONE02", 1000, 13, "Alpha SA", "2101234567", "2107654321");
-                int beta = Insert(support, "TRDR", "TRDR", "COMPANY, SODTYPE, NAME", 1000, 13, "Beta SA");
+                int alpha = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01, PHONE02", 1000, 13, "Alpha SA", "2101234567", "2107654321");
+                int beta = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME", 1000, 13, "Beta SA");
 
                 int screen = ErpHost.OpenScreen(support.Handle, "CUSTOMER", out int attached);
                 var inserted = ErpHost.InsertedControls(screen).Single();
@@ -62,8 +55,8 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Erp.Licensed();
-                int action = Insert(support, "SOACTION", "SOACTION", "COMPANY, VARCHAR02", 1000, "2101234567,6971234567");
-                int blank = Insert(support, "SOACTION", "SOACTION", "COMPANY", 1000);
+                int action = Erp.Insert(support, "SOACTION", "COMPANY, VARCHAR02", 1000, "2101234567,6971234567");
+                int blank = Erp.Insert(support, "SOACTION", "COMPANY", 1000);
 
                 int screen = ErpHost.OpenScreen(support.Handle, "SOCALL", out int attached);
                 var control = (UserCallControl)ErpHost.InsertedControls(screen).Single().Value;
@@ -90,9 +83,9 @@ namespace Tests
                 Startup startup = Erp.Licensed();
                 startup.appValues.EnableCallBtnOnSrvCard = true;
                 startup.appValues.CallBtnPanelSrvCard = "Panel1";
-                int alpha = Insert(support, "TRDR", "TRDR", "COMPANY, SODTYPE, NAME, PHONE01, FAX", 1000, 13, "Alpha SA", "2101234567", "2101234568");
-                int card = Insert(support, "SRVCARD", "SRVCARD", "COMPANY, TRDR", 1000, alpha);
-                int orphan = Insert(support, "SRVCARD", "SRVCARD", "COMPANY, TRDR", 1000, alpha + 100);
+                int alpha = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01, FAX", 1000, 13, "Alpha SA", "2101234567", "2101234568");
+                int card = Erp.Insert(support, "SRVCARD", "COMPANY, TRDR", 1000, alpha);
+                int orphan = Erp.Insert(support, "SRVCARD", "COMPANY, TRDR", 1000, alpha + 100);
 
                 int screen = ErpHost.OpenScreen(support.Handle, "SRVCARD", out int attached);
                 var control = (UserCallControl)ErpHost.InsertedControls(screen).Single().Value;
@@ -111,7 +104,7 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
-                int alpha = Insert(support, "TRDR", "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
+                int alpha = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
                 S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Offer("2109999999", "");
                 Harness.WaitUntil(() => startup.monitor[0].Visible);
 

@@ -189,6 +189,16 @@ namespace Tests
         }
 
         /// <summary>
+        /// Adds an ERP record and returns its id (the key column is named as the table).
+        /// </summary>
+        public static int Insert(XSupport support, string table, string columns, params object[] values)
+        {
+            support.ExecuteSQL("INSERT INTO " + table + "(" + columns + ") VALUES(" +
+                string.Join(", ", values.Select((v, i) => ":" + (i + 1))) + ")", values);
+            return Convert.ToInt32(support.SQL("SELECT MAX(" + table + ") FROM " + table));
+        }
+
+        /// <summary>
         /// A company whose PC has a station on the line given, started; the tables come from a first start.
         /// </summary>
         public static XSupport Start(string line = "201", string accessCode = "0")

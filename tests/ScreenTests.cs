@@ -77,7 +77,7 @@ namespace Tests
             {
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
-                support.ExecuteSQL("INSERT INTO TRDR(COMPANY, SODTYPE, NAME, PHONE01) VALUES(:1, :2, :3, :4)", 1000, 13, "Alpha SA", "2101234567");
+                Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
                 S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Offer("2101234567", "Alpha");
                 Harness.WaitUntil(() => startup.monitor[0].Visible);
 

@@ -164,10 +164,14 @@ namespace PbxTapi
             // Stopping during the handler keeps a 1 ms timer from re-entering while a subscriber
             // is still handling the previous event.
             callTimer.Stop();
-            if (callEvents.Count > 0)
-            {                
-                OnCallInfoChanged(callEvents[0]);                
-                callEvents.Remove(callEvents[0]);
+            // The TAPI thread adds to the queue, so it is read and changed under its lock.
+            lock (callEvents)
+            {
+                if (callEvents.Count > 0)
+                {
+                    OnCallInfoChanged(callEvents[0]);
+                    callEvents.Remove(callEvents[0]);
+                }
             }
             callTimer.Start();
         }
@@ -256,7 +260,7 @@ namespace PbxTapi
             if (e.Call.CallReason.ToString() == "Transfer")
             {
                 
-                callEvents.Add(_evArgs);                
+                lock (callEvents) callEvents.Add(_evArgs);
                 
             }
         }
@@ -306,7 +310,7 @@ namespace PbxTapi
 
                 // Shares the queue with transfer events, so both kinds are published in the order
                 // they arrived.
-                callEvents.Add(_callStatusArgs);
+                lock (callEvents) callEvents.Add(_callStatusArgs);
             }
         }
 
