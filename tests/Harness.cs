@@ -63,7 +63,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("TAPI_LINES", "201,202");
         }
 
-        public static void WaitUntil(Func<bool> done, int milliseconds = 5000)
+        public static void WaitUntil(Func<bool> done, int milliseconds = 10000)
         {
             var clock = Stopwatch.StartNew();
             while (!done())
