@@ -12,11 +12,6 @@ namespace Tests
 {
     public class CallTests
     {
-        private static TapiLine Line(string name = "201")
-        {
-            return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == name);
-        }
-
         private static Monitor PopupShowing(Startup startup, string status)
         {
             Harness.WaitUntil(() => startup.monitor.Any(m => m.Visible && m.lblLineStatus.Text == status));
@@ -33,7 +28,7 @@ namespace Tests
                 Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
                 support.ExecuteSQL("INSERT INTO PRSN(COMPANY, NAME, NAME2, PHONE1) VALUES(:1, :2, :3, :4)", 1000, "Papas", "Nikos", "2101234567");
 
-                Line().Offer("2101234567", "Alpha");
+                Erp.Line().Offer("2101234567", "Alpha");
 
                 Monitor popup = PopupShowing(startup, "Offering");
                 Assert.Equal("2101234567\nAlpha SA", popup.lblTrader.Text);
@@ -50,11 +45,11 @@ namespace Tests
                 Erp.Start();
                 Startup startup = Erp.Licensed();
 
-                Line().Offer("2109999999", "");
+                Erp.Line().Offer("2109999999", "");
                 Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 1);
-                Line().Offer("", "");
+                Erp.Line().Offer("", "");
                 Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 2);
-                Line().Offer("21", "Reception", CallOrigins.Internal);
+                Erp.Line().Offer("21", "Reception", CallOrigins.Internal);
                 Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 3);
 
                 Assert.Equal(new[] { "2109999999\nΑγνωστος", "\nΑπόκρυψη αριθμού", "21\nReception" },
@@ -71,7 +66,7 @@ namespace Tests
                 Startup startup = Erp.Licensed();
                 int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
 
-                TapiCall call = Line().Offer("2101234567", "Alpha");
+                TapiCall call = Erp.Line().Offer("2101234567", "Alpha");
                 PopupShowing(startup, "Offering");
                 call.Answer();
                 PopupShowing(startup, "Connected");
@@ -102,7 +97,7 @@ namespace Tests
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
                 int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
-                Line().Offer("2101234567", "Alpha").Answer();
+                Erp.Line().Offer("2101234567", "Alpha").Answer();
                 Monitor popup = PopupShowing(startup, "Connected");
 
                 popup.dataGridViewTraders.ContextMenuStrip.Items["OpenContact"].PerformClick();
@@ -136,8 +131,8 @@ namespace Tests
                 Harness.WaitUntil(() => Harness.Balloon()?.Text == "2101234567");
                 Harness.Raise(Harness.Balloon(), "HandleMouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
 
-                Harness.WaitUntil(() => Line().Addresses[0].Calls.Length == 1);
-                Assert.Equal("02101234567", Line().Addresses[0].Calls[0].CalledId);
+                Harness.WaitUntil(() => Erp.Line().Addresses[0].Calls.Length == 1);
+                Assert.Equal("02101234567", Erp.Line().Addresses[0].Calls[0].CalledId);
             });
         }
 
@@ -169,7 +164,7 @@ namespace Tests
                 startup.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Show Monitor").PerformClick();
                 Func<string[]> lines = () => startup.extMonitor.Controls.OfType<MonitorLine>().Select(m => m.lblCalled.Text).ToArray();
 
-                TapiCall call = Line().Offer("2101234567", "Alpha");
+                TapiCall call = Erp.Line().Offer("2101234567", "Alpha");
                 call.Answer();
                 Harness.WaitUntil(() => lines().SequenceEqual(new[] { "connected" }));
                 call.Hold();

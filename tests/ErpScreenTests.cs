@@ -12,11 +12,6 @@ namespace Tests
 {
     public class ErpScreenTests
     {
-        private static TapiAddress Address()
-        {
-            return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Addresses[0];
-        }
-
         private static string[] Menu(UserCallControl control)
         {
             return control.cms.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
@@ -40,11 +35,11 @@ namespace Tests
                 ErpHost.Locate(screen, alpha);
                 Assert.Equal(new[] { "2101234567", "2107654321", "" }, Menu(control));
                 control.callButton.PerformClick();
-                Assert.Equal("02101234567", Address().Calls.Single().CalledId);
+                Assert.Equal("02101234567", Erp.Line().Addresses[0].Calls.Single().CalledId);
 
                 ErpHost.Locate(screen, beta);
                 control.callButton.PerformClick();
-                Assert.Single(Address().Calls);
+                Assert.Single(Erp.Line().Addresses[0].Calls);
             });
         }
 
@@ -63,14 +58,14 @@ namespace Tests
 
                 ErpHost.Locate(screen, blank);
                 control.callButton.PerformClick();
-                Assert.Empty(Address().Calls);
+                Assert.Empty(Erp.Line().Addresses[0].Calls);
 
                 ErpHost.Locate(screen, action);
                 Assert.Equal(new[] { "2101234567", "6971234567", "" }, Menu(control));
                 control.cms.Items[1].PerformClick();
-                Assert.Equal("06971234567", Address().Calls.Single().CalledId);
+                Assert.Equal("06971234567", Erp.Line().Addresses[0].Calls.Single().CalledId);
                 control.callButton.PerformClick();
-                Assert.Equal(2, Address().Calls.Length);
+                Assert.Equal(2, Erp.Line().Addresses[0].Calls.Length);
             });
         }
 
@@ -105,7 +100,7 @@ namespace Tests
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
                 int alpha = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
-                S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Offer("2109999999", "");
+                Erp.Line().Offer("2109999999", "");
                 Harness.WaitUntil(() => startup.monitor[0].Visible);
 
                 var form = new FrmAddContact(startup, "2109999999", alpha, startup.monitor[0]);

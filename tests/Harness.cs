@@ -189,6 +189,14 @@ namespace Tests
         }
 
         /// <summary>
+        /// The TAPI stand-in's line of the connector that S1Init created.
+        /// </summary>
+        public static JulMar.Atapi.TapiLine Line(string name = "201")
+        {
+            return S1Init.tapiConnect.AvailableLines.Single(l => l.Name == name);
+        }
+
+        /// <summary>
         /// Adds an ERP record and returns its id (the key column is named as the table).
         /// </summary>
         public static int Insert(XSupport support, string table, string columns, params object[] values)

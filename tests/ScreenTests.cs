@@ -33,7 +33,7 @@ namespace Tests
 
                 Assert.Equal("202", S1Init.extention);
                 Assert.Equal("9", S1Init.accessCode);
-                Assert.True(S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "202").IsMonitored);
+                Assert.True(Erp.Line("202").IsMonitored);
 
                 ChooseFromTray("Ρυθμίσεις σταθμού");
                 settings = Harness.OpenForm<TapiSettings>();
@@ -65,7 +65,7 @@ namespace Tests
 
                 Harness.Raise(history, "gridCalls_CellDoubleClick", grid, new DataGridViewCellEventArgs(0, 1));
 
-                TapiAddress address = S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Addresses[0];
+                TapiAddress address = Erp.Line().Addresses[0];
                 Assert.Equal("02101111111", address.Calls.Single().CalledId);
             });
         }
@@ -78,7 +78,7 @@ namespace Tests
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
                 Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
-                S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "201").Offer("2101234567", "Alpha");
+                Erp.Line().Offer("2101234567", "Alpha");
                 Harness.WaitUntil(() => startup.monitor[0].Visible);
 
                 foreach (var subject in new[] { "Asks for an offer", "Offer sent" })

@@ -77,7 +77,7 @@ namespace Tests
                 Assert.Equal("202", Startup.s1.extention);
                 Assert.Equal("0", Startup.s1.accessCode);
                 Assert.True(S1Init.Abands);
-                Assert.True(S1Init.tapiConnect.AvailableLines.Single(l => l.Name == "202").IsMonitored);
+                Assert.True(Erp.Line("202").IsMonitored);
             });
         }
 
