@@ -38,6 +38,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AnActiveColourStyleMarksTheCustomerWhoseBalanceIsDueOverThirtyDays()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                var style = startup.appValues.CallColorStyles[0];
+                style.IsActive = true;
+                foreach (int daysDue in new[] { 45, 10 })
+                {
+                    int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Due " + daysDue, "21012345" + daysDue);
+                    support.ExecuteSQL("INSERT INTO TRDFINDATA(TRDR, COMPANY, LBAL, DEBDATEV) VALUES(:1, :2, :3, :4)",
+                        trdr, 1000, 99.50, DateTime.Now.AddDays(-daysDue));
+                    Erp.Line().Offer("21012345" + daysDue, "");
+                }
+
+                Harness.WaitUntil(() => startup.monitor.Count(m => m.Visible) == 2);
+                Trader overdue = startup.monitor[0].sCall.Traders.Single(), recent = startup.monitor[1].sCall.Traders.Single();
+                Assert.Equal("Due 45", overdue.name);
+                Assert.Equal((style.BackColorNum, style.ForeColorNum, style.Notes), (overdue.BackColorVal, overdue.ForeColorVal, overdue.TranderNotes));
+                Assert.Equal((0, 0, null), (recent.BackColorVal, recent.ForeColorVal, recent.TranderNotes));
+            });
+        }
+
+        [Fact]
         public void AnUnknownAHiddenAndAnInternalCallerAreNamedSo()
         {
             Harness.OnUiThread(() =>

@@ -79,6 +79,9 @@ namespace LanrivoErp
 
             sql = Regex.Replace(sql, @"\bsysobjects\b", "sqlite_master", Options);
             sql = Regex.Replace(sql, @"\blen\s*\(", "length(", Options);
+            sql = Regex.Replace(sql, @"\bISNULL\s*\(", "ifnull(", Options);
+            sql = Regex.Replace(sql, @"\bGETDATE\s*\(\s*\)", "datetime('now', 'localtime')", Options);
+            sql = DateDiff(sql);
             // + next to a quoted string joins strings.
             sql = Regex.Replace(sql, @"\+(?=\s*')|(?<='(?:[^']|'')*'\s*)\+", "||");
             Match top = Regex.Match(sql, @"^SELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", Options);
@@ -96,6 +99,23 @@ namespace LanrivoErp
                 result.Pos = result.Rows.Count > 0 ? 0 : -1;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// DATEDIFF(day, a, b) counts, as SQL Server does, the day boundaries from a to b: b's date less a's.
+        /// </summary>
+        private static string DateDiff(string sql)
+        {
+            Match diff;
+            while ((diff = Regex.Match(sql, @"\bDATEDIFF\s*\(\s*(?:day|dd|d)\s*,", Options)).Success)
+            {
+                int start = diff.Index + diff.Length, close = Closing(sql, sql.IndexOf('(', diff.Index)), comma = start;
+                for (int depth = 0; sql[comma] != ',' || depth > 0; comma++)
+                    depth += sql[comma] == '(' ? 1 : sql[comma] == ')' ? -1 : 0;
+                sql = sql.Substring(0, diff.Index) + "CAST(julianday(date(" + sql.Substring(comma + 1, close - comma - 1) +
+                    ")) - julianday(date(" + sql.Substring(start, comma - start) + ")) AS INTEGER)" + sql.Substring(close + 1);
+            }
+            return sql;
         }
 
         /// <summary>
