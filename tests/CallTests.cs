@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using JulMar.Atapi;
@@ -135,6 +136,30 @@ namespace Tests
                 ((Button)popup.Controls["btnKillCall"]).PerformClick();
                 Harness.WaitUntil(() => startup.sCalls.Count == 0);
                 Assert.Equal(1, support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS").Count);
+            });
+        }
+
+        [Fact]
+        public void ATransferredCallReachesTheAddInAndThePopupsHistoryShowsTheTransfer()
+        {
+            Harness.OnUiThread(() =>
+            {
+                Erp.Start();
+                Startup startup = Erp.Licensed();
+                var reported = new List<PbxConnector.Connector.CallStatus>();
+                S1Init.tapiConnect.NotifyOnCallChange += (s, e) => { lock (reported) reported.Add(e); };
+                TapiCall call = Erp.Line().Offer("2101234567", "Alpha");
+                call.Answer();
+                Monitor popup = PopupShowing(startup, "Connected");
+                DateTime connectedAt = startup.sCalls.Single().StartTime;
+
+                call.Transfer("2109876543", "Beta");
+
+                Harness.WaitUntil(() => startup.sCalls.Single().StartTime > connectedAt);
+                Assert.Equal(("2109876543", "Transfer"), (reported.Last().CallerId, reported.Last().PhoneCall.CallReasons.ToString()));
+                Harness.Raise(popup, "lblLineStatus_DoubleClick", popup.lblLineStatus, EventArgs.Empty);
+                Assert.Contains("CallerId   :2109876543\nCallerName :Beta\n", Clipboard.GetText());
+                Assert.Contains("CallReasons:Transfer\nCallState  :Connected", Clipboard.GetText());
             });
         }
 

@@ -91,5 +91,22 @@ namespace Tests
             Assert.All(published, p => Assert.Equal("2101234567", p.sCallerID));
             Assert.Equal(call.Id, closed.Single().id);
         }
+
+        [Fact]
+        public void PbxTapierPublishesATransferInOrderWithTheNewCallerWithoutTheAccessCode()
+        {
+            var tapier = Harness.Track(new PbxTapier());
+            tapier.Connect("201", "tsp", "0");
+            var published = new List<CallStatusEventsArgs>();
+            tapier.CallInfoChanged += (s, e) => { lock (published) published.Add(e); };
+
+            var call = tapier.AvailableLines.First(l => l.Name == "201").Offer("02101234567", "Caller");
+            call.Answer();
+            call.Transfer("02109876543", "Beta");
+
+            Harness.WaitUntil(() => published.Count == 3);
+            Assert.Equal(new[] { "Offering", "Connected", "Transfer" }, published.Select(p => p.sCallState));
+            Assert.Equal(("2109876543", "Beta"), (published[2].sCallerID, published[2].sCallerName));
+        }
     }
 }

@@ -2,8 +2,10 @@
 // by NuGet). It holds only the members that PbxTapi and TapiConnector call. Its lines are named by the
 // setting TAPI_LINES (an environment variable, names separated by commas). A test or try plays the far
 // end: TapiLine.Offer rings an incoming call, TapiCall.Answer, Hold and HangUp move it on, and
-// TapiAddress.MakeCall starts an outgoing call. Every state change raises CallStateChanged with the old
-// and the new state on a worker thread, in the order the changes happened, as TAPI does.
+// TapiAddress.MakeCall starts an outgoing call, and TapiCall.Transfer brings a call to the station by
+// transfer. Every state change raises CallStateChanged with the old and the new state, and a transfer
+// raises CallInfoChanged on the line and on the manager, on a worker thread, in the order the changes
+// happened, as TAPI does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,7 +77,7 @@ namespace JulMar.Atapi
         {
             string setting = Environment.GetEnvironmentVariable("TAPI_LINES") ?? "";
             Lines = setting.Split(',').Select(n => n.Trim()).Where(n => n.Length > 0)
-                .Select(n => new TapiLine(n)).ToArray();
+                .Select(n => new TapiLine(this, n)).ToArray();
             return true;
         }
 
@@ -85,11 +87,17 @@ namespace JulMar.Atapi
             return Lines.FirstOrDefault(l => string.Equals(l.Name, name, comparison));
         }
 
+        internal void OnCallInfoChanged(CallInfoChangeEventArgs e)
+        {
+            CallInfoChanged?.Invoke(this, e);
+        }
+
     }
 
     public class TapiLine
     {
         private readonly object gate = new object();
+        private readonly TapiManager manager;
         private Task lastEvent = Task.FromResult(0);
         private int nextCallId;
 
@@ -104,8 +112,9 @@ namespace JulMar.Atapi
         public event EventHandler<CallStateEventArgs> CallStateChanged;
         public event EventHandler<CallInfoChangeEventArgs> CallInfoChanged;
 
-        internal TapiLine(string name)
+        internal TapiLine(TapiManager manager, string name)
         {
+            this.manager = manager;
             Name = name;
             Addresses = new[] { new TapiAddress(this, 0) };
         }
@@ -137,6 +146,13 @@ namespace JulMar.Atapi
         {
             var e = new CallStateEventArgs { Call = call, OldCallState = oldState, CallState = newState };
             Raise(() => CallStateChanged?.Invoke(this, e));
+        }
+
+        internal void OnInfoChanged(TapiCall call, CallInfoChangeTypes change)
+        {
+            var e = new CallInfoChangeEventArgs { Call = call, Change = change };
+            Raise(() => CallInfoChanged?.Invoke(this, e));
+            Raise(() => manager.OnCallInfoChanged(e));
         }
 
         /// <summary>
@@ -216,12 +232,12 @@ namespace JulMar.Atapi
 
         public int Id { get; }
         public object Tag { get; set; }
-        public string CallerId { get; }
-        public string CallerName { get; }
+        public string CallerId { get; private set; }
+        public string CallerName { get; private set; }
         public string CalledId { get; }
         public string CalledName { get; }
         public CallOrigins CallOrigin { get; }
-        public CallReasons CallReason { get; } = CallReasons.Direct;
+        public CallReasons CallReason { get; private set; } = CallReasons.Direct;
         public string RedirectingId { get; } = "";
         public CallState CallState { get; private set; } = CallState.Idle;
 
@@ -259,6 +275,21 @@ namespace JulMar.Atapi
         public void Hold()
         {
             SetState(CallState.OnHold);
+        }
+
+        /// <summary>
+        /// The far end transfers the call to this station: its reason becomes Transfer and it carries the
+        /// caller id and name given.
+        /// </summary>
+        public void Transfer(string callerId, string callerName)
+        {
+            lock (this)
+            {
+                CallReason = CallReasons.Transfer;
+                CallerId = callerId ?? "";
+                CallerName = callerName ?? "";
+            }
+            address.Line.OnInfoChanged(this, CallInfoChangeTypes.Reason);
         }
 
         /// <summary>
