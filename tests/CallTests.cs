@@ -116,6 +116,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAnsweredCallIsLoggedWhenTheWindowThreadIsBusyAsItEnds()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                Startup startup = Erp.Licensed();
+                Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
+                TapiCall call = Erp.Line().Offer("2101234567", "Alpha");
+                call.Answer();
+                PopupShowing(startup, "Connected");
+
+                call.HangUp();
+                // The window thread pumps no messages until the connector has merged the call's Idle.
+                Assert.True(System.Threading.SpinWait.SpinUntil(
+                    () => S1Init.tapiConnect.PhoneCalls.Single().CallState == PbxConnector.Connector.CallState.Idle, 10000));
+
+                Harness.WaitUntil(() => startup.sCalls.Count == 0);
+                Assert.Equal(1, support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS").Count);
+            });
+        }
+
+        [Fact]
         public void ThePopupsCommandsReachTheErpAndTheKillButtonEndsAStuckCall()
         {
             Harness.OnUiThread(() =>

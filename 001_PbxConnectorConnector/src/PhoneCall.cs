@@ -116,6 +116,15 @@ namespace PbxConnector.Connector
 
 
 
+        /// <summary>
+        /// The call as it is now; later changes to this call do not reach the copy, which shares
+        /// its history.
+        /// </summary>
+        public PhoneCall Copy()
+        {
+            return (PhoneCall)MemberwiseClone();
+        }
+
         public PhoneCall(Guid guid)
         {
             Guid = guid;

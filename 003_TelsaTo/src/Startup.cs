@@ -875,6 +875,8 @@ namespace TelsaTo
 
         private void PbxConnector_NotifyOnCallChange(object sender, CallStatus e)
         {
+            // The change is handled later, on the window thread, as the call was when it was reported.
+            e.PhoneCall = e.PhoneCall.Copy();
             callEventList.Add(e);
             this.Log("NotifyOnCallChange " + e.CallState.ToString());
 
@@ -1040,9 +1042,10 @@ namespace TelsaTo
                     if (callStatus.PhoneCall.CallReasons == CallReasons.NumberIdentified)
                     {
 
-                        if (callStatus.PhoneCall.CallerId != callStatus.CallerId)
+                        PhoneCall phoneCall = pbxConnector.PhoneCalls.First(c => c.Guid == callStatus.PhoneCall.Guid);
+                        if (phoneCall.CallerId != callStatus.CallerId)
                         {
-                            callStatus.PhoneCall.CallerId = callStatus.CallerId;
+                            phoneCall.CallerId = callStatus.CallerId;
                             var tradera2 = new List<Trader>();
                             currentCall.Traders.Clear();
                             tradera2 = GetTraders(callStatus.CallerId);
