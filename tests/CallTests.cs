@@ -243,6 +243,13 @@ namespace Tests
                 Harness.WaitUntil(() => lines().SequenceEqual(new[] { "hold" }));
                 call.HangUp();
                 Harness.WaitUntil(() => lines().Length == 0);
+
+                TapiCall unheld = Erp.Line().Offer("2101234567", "Alpha");
+                unheld.Answer();
+                Harness.WaitUntil(() => lines().SequenceEqual(new[] { "connected" }));
+                unheld.HangUp();
+                Harness.WaitUntil(() => startup.sCalls.Count == 0);
+                Assert.Empty(lines());
             });
         }
     }

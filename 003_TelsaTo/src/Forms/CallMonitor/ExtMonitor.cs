@@ -49,10 +49,10 @@ namespace TelsaTo.Forms.CallMonitor
                         monitorLine.lblCaller.Text = e.Caller;
 
                     }
-                    else
+                    else if (e.Called != "ended")
                     {
-                        // The first event with an unseen Guid creates the line; later events with
-                        // that Guid update it in place.
+                        // The first event with an unseen Guid creates the line, unless it is an "ended"
+                        // for a call whose line is already gone; later events with that Guid update it in place.
                         var ml = new MonitorLine(e);
                         ml.Guid = e.Guid;
                         MonitorLines.Add(ml);
