@@ -23,6 +23,7 @@ namespace Tests
     public static class Harness
     {
         private static Control uiHost;
+        private static Thread uiThread;
 
         /// <summary>
         /// The texts of the message boxes shown so far.
@@ -46,6 +47,13 @@ namespace Tests
                     foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
                         (field.GetValue(owner) as System.Timers.Timer)?.Stop();
                 OnUiThread(() => timed.OfType<Startup>().ToList().ForEach(startup => startup.notify.Dispose()));
+                // The UI thread leaves its message loop, so that no window is painting while the process ends.
+                if (uiHost != null) uiHost.BeginInvoke((MethodInvoker)(() =>
+                {
+                    Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Dispose());
+                    Application.ExitThread();
+                }));
+                uiThread?.Join(5000);
             };
         }
 
@@ -107,7 +115,7 @@ namespace Tests
         {
             UseTapiLines();
             var ready = new ManualResetEvent(false);
-            var thread = new Thread(() =>
+            var thread = uiThread = new Thread(() =>
             {
                 var host = new Control();
                 host.CreateControl();
