@@ -24,6 +24,8 @@ namespace Tests
             Assert.True(connect.Connect("201", "0"));
             var reported = new List<CallStatus>();
             connect.NotifyOnCallChange += (s, e) => { lock (reported) reported.Add(e); };
+            bool failed = false;
+            connect.NotifyOnCallChange += (s, e) => { if (!failed) { failed = true; throw new InvalidOperationException(); } };
 
             var call = connect.AvailableLines.First(l => l.Name == "201").Offer("02101234567", "Caller");
             call.Answer();
@@ -81,15 +83,17 @@ namespace Tests
             var closed = new List<ClosedCall>();
             tapier.CallInfoChanged += (s, e) => { lock (published) published.Add(e); };
             tapier.LineIsClosed += (s, e) => { lock (closed) closed.Add(e); };
+            bool failed = false;
+            tapier.CallInfoChanged += (s, e) => { if (!failed) { failed = true; throw new InvalidOperationException(); } };
 
             var call = tapier.AvailableLines.First(l => l.Name == "202").Offer("02101234567", "Caller");
             call.Answer();
             call.HangUp();
 
-            Harness.WaitUntil(() => published.Count == 3 && closed.Count == 1);
+            Harness.WaitUntil(() => published.Count == 3 && closed.Count == 2);
             Assert.Equal(new[] { "Offering", "Connected", "Idle" }, published.Select(p => p.sCallState));
             Assert.All(published, p => Assert.Equal("2101234567", p.sCallerID));
-            Assert.Equal(call.Id, closed.Single().id);
+            Assert.Equal(new[] { call.Id, call.Id }, closed.Select(c => c.id));
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace PbxTapi
     }
 
     /// <summary>
-    /// Carries the TAPI id of a call whose state became Idle or Disconected.
+    /// Carries the TAPI id of a call whose state became Idle or Disconnected.
     /// </summary>
     public class ClosedCall : EventArgs
     {

@@ -169,7 +169,15 @@ namespace PbxTapi
             {
                 if (callEvents.Count > 0)
                 {
-                    OnCallInfoChanged(callEvents[0]);
+                    try
+                    {
+                        OnCallInfoChanged(callEvents[0]);
+                    }
+                    catch (Exception)
+                    {
+                        // A subscriber's failure still lets the event leave the queue and the timer
+                        // start again, so the events behind it are published.
+                    }
                     callEvents.Remove(callEvents[0]);
                 }
             }
@@ -182,7 +190,7 @@ namespace PbxTapi
 
         /// <summary>
         /// Keeps one CallId entry per TAPI call id, overwriting its state on every change. An entry
-        /// reaching the Idle or Disconected state text raises LineIsClosed and is dropped.
+        /// reaching the Idle or Disconnected state text raises LineIsClosed and is dropped.
         /// </summary>
         private void SaveCallId(int id, string newState, string callerID, string calledId)
         {
@@ -202,12 +210,12 @@ namespace PbxTapi
             }
             // Exact string comparison, so only states whose text is exactly one of these two
             // values close the call.
-            if (newState == "Idle" || newState == "Disconected")
+            if (newState == "Idle" || newState == "Disconnected")
             {
                 Debug.WriteLine(id.ToString() + " is " + newState + _callerInfo);
                 OnLineIsClosed(new ClosedCall { id = id });
-                // remove from list
-                calls.Remove(_call);
+                // remove from list, the entry added just above included
+                calls.RemoveAll(c => c.id == id);
 
             }
         }

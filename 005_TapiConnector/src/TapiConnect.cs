@@ -87,15 +87,27 @@ namespace TapiConnector
 
         /// <summary>
         /// Handles only the oldest queued event per tick, so events are replayed in arrival order.
-        /// The timer is paused meanwhile so a slow handler is not re-entered by the next tick.
+        /// The queue is read and handled under its lock, so a tick that the TAPI thread's restart
+        /// lets in waits until the head has been handled and dequeued.
         /// </summary>
         private void CallTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (callStateEventArgs.Count > 0)
+            lock (callStateEventArgs)
             {
-                timer.Stop();
-                StoreCallChange(callStateEventArgs[0]);
-                timer.Start();
+                if (callStateEventArgs.Count > 0)
+                {
+                    timer.Stop();
+                    try
+                    {
+                        StoreCallChange(callStateEventArgs[0]);
+                    }
+                    catch (Exception)
+                    {
+                        // An event whose handling fails is dropped, so the events behind it are still handled.
+                        callStateEventArgs.RemoveAt(0);
+                    }
+                    timer.Start();
+                }
             }
         }
 
@@ -113,6 +125,13 @@ namespace TapiConnector
             {
                 if (String.IsNullOrEmpty(extention)) return false;
                 this.AccessCodeForOutSideCalls = accessCodeForOutSideCalls;
+                // A line connected before stops feeding this connector.
+                if (tapiLine != null)
+                {
+                    tapiLine.Changed -= OnLineStateChanged;
+                    tapiLine.CallStateChanged -= CallStateChanged;
+                    tapiLine.CallInfoChanged -= CallInfoChanged;
+                }
                 tapiLine = tapiManager.GetLineByName(extention, true);
                 tapiLine.Changed += OnLineStateChanged;
                 tapiLine.CallStateChanged += CallStateChanged;
@@ -187,7 +206,7 @@ namespace TapiConnector
                     callType = CallType.InternalCall;
                 }
 
-                if (callDirection == CallDirection.Out && (e.Call.CallerId.Length > 4 || e.Call.CalledId.Length == 0))
+                if (callDirection == CallDirection.Out && (e.Call.CalledId.Length > 4 || e.Call.CalledId.Length == 0))
                 {
                     callType = CallType.ExternalCall;
                 }
@@ -248,28 +267,31 @@ namespace TapiConnector
         }
 
         /// <summary>
-        /// Runs on TAPI's thread and only enqueues the event. The timer is stopped around the Add
-        /// so a tick does not read the list mid-change.
+        /// Runs on TAPI's thread and only enqueues the event, under the queue's lock so a tick does
+        /// not read the list mid-change.
         /// </summary>
         private void CallStateChanged(object sender, CallStateEventArgs e)
         {
             timer.Stop();
             Debug.Print("------------------->" + e.OldCallState.ToString() + "===>" + e.CallState.ToString() +
                 " Id:" + e.Call.Id + "  CalledId:" + e.Call.CalledId + " CallerID" + e.Call.CallerId);
-            callStateEventArgs.Add(e);
+            lock (callStateEventArgs) callStateEventArgs.Add(e);
             timer.Start();
 
         }
 
         /// <summary>
         /// Only transfer updates are recorded, and they are reported straight away without the
-        /// queue. IDs are stored untrimmed, and direction and type keep the values already stored.
+        /// queue, but under its lock, after the state event being handled. IDs are stored untrimmed,
+        /// and direction and type keep the values already stored. A call whose first state event
+        /// has not been handled yet has no Tag, and its transfer is not recorded.
         /// </summary>
         private void CallInfoChanged(object sender, CallInfoChangeEventArgs e)
         {
             if (e.Call.CallReason == CallReasons.Transfer)
             {
-                if ((Guid)e.Call.Tag != Guid.Empty)
+                lock (callStateEventArgs)
+                if (e.Call.Tag != null && (Guid)e.Call.Tag != Guid.Empty)
                 {
                     PhoneCall returnEvent = InsertOrUpdateCall(new PhoneCall((Guid)e.Call.Tag)
                     {
@@ -279,7 +301,8 @@ namespace TapiConnector
                         CallerName = e.Call.CallerName,
                         CallOrigins = (Connector.CallOrigins)e.Call.CallOrigin,
                         CallState = (Connector.CallState)e.Call.CallState,
-                        CallReasons = (Connector.CallReasons)e.Call.CallReason
+                        CallReasons = (Connector.CallReasons)e.Call.CallReason,
+                        CallType = PhoneCalls.FirstOrDefault(c => c.Guid == (Guid)e.Call.Tag)?.CallType ?? CallType.ExternalCall
 
                     });
 
