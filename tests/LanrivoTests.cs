@@ -62,7 +62,7 @@ namespace Tests
 
             Assert.Equal("echo x", support.CallFunction("Tests", "Tests.LanrivoTests.Echo", "x"));
             Assert.Throws<Exception>(() => support.CallFunction("Tests", "Tests.LanrivoTests.Missing", "x"));
-            Assert.StartsWith("Exception: ", support.CallFunction("Tests", "Tests.LanrivoTests.Fails", "x"));
+            Assert.Equal("Exception: x", support.CallFunction("Tests", "Tests.LanrivoTests.Fails", "x"));
         }
 
         [Fact]

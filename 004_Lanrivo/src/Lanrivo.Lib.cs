@@ -21,7 +21,7 @@ namespace Lanrivo
         private static System.Collections.Specialized.ListDictionary extasm
             = new System.Collections.Specialized.ListDictionary();
         private static List<string> SearchPaths = new List<string>();
-        private AppDomain currentDomain;
+        private static AppDomain currentDomain;
         private const string netpathfile = @"X:\sites\netpath.txt";
 
         public XConnectionInfo ConnectionInfo
@@ -111,7 +111,7 @@ namespace Lanrivo
 
         public string CallFunction(string modulename, string functionname, string prm)
         {
-            // The first call on an instance hooks assembly resolution and fills the shared search
+            // The first call of any instance hooks assembly resolution and fills the shared search
             // path list: the folder of this library first, then paths listed in netpath.txt and in
             // the file named by netpathfile. Paths are tried in that order.
             if (currentDomain == null)
@@ -159,7 +159,7 @@ namespace Lanrivo
                     }
                     catch (Exception ex)
                     {
-                        result = "Exception: " + ex.Message;
+                        result = "Exception: " + (ex.InnerException ?? ex).Message;
                     }
                 }
                 else
@@ -546,7 +546,7 @@ namespace Lanrivo
                             break;
                         }
                     }
-                    if (aformclass.IsSubclassOf(typeof(Form)))
+                    if (aformclass != null && aformclass.IsSubclassOf(typeof(Form)))
                     {
                         Form aform = (Form)Activator.CreateInstance(aformclass);
                         if (aform != null)
