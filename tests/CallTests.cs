@@ -7,6 +7,7 @@ using Lanrivo;
 using LanrivoErp;
 using TelsaTo;
 using TelsaTo.Forms.CallMonitor;
+using TelsaTo.Services.Helpers;
 using Xunit;
 
 namespace Tests
@@ -88,7 +89,7 @@ namespace Tests
         {
             Harness.OnUiThread(() =>
             {
-                XSupport support = Erp.Start();
+                XSupport support = Erp.Start(abands: 1);
                 Startup startup = Erp.Licensed();
                 int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
 
@@ -112,6 +113,11 @@ namespace Tests
                 Assert.Equal(1001, Convert.ToInt32(action[0, "SERIES"]));
                 Assert.Equal(trdr, Convert.ToInt32(action[0, "TRDR"]));
                 Assert.Equal("2101234567", action[0, "VARCHAR02"]);
+
+                // The station keeps abandoned calls: one that is never answered is logged as such.
+                Erp.Line().Offer("2101234567", "Alpha").HangUp();
+                Harness.WaitUntil(() => support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS").Count == 2);
+                Assert.Equal("Aband", support.GetSQLDataSet("SELECT * FROM CCCPBXCALLS")[1, "DIRECTION"]);
             });
         }
 
@@ -145,11 +151,25 @@ namespace Tests
                 XSupport support = Erp.Start();
                 Startup startup = Erp.Licensed();
                 int trdr = Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Alpha SA", "2101234567");
+                Erp.Insert(support, "TRDR", "COMPANY, SODTYPE, NAME, PHONE01", 1000, 13, "Beta SA", "2101234567");
+                Erp.Insert(support, "SOACTION", "COMPANY, SERIES, SOACTIONCODE, TRNDATE, TRDR, ACTSTATUS", 1000, 1004, "T1", DateTime.Today, trdr, 1);
+                startup.appValues.EnableRefJobs = true;
                 Erp.Line().Offer("2101234567", "Alpha").Answer();
                 Monitor popup = PopupShowing(startup, "Connected");
 
                 popup.dataGridViewTraders.ContextMenuStrip.Items["OpenContact"].PerformClick();
                 Assert.Equal("CUSTOMER[AUTOLOCATE=" + trdr + ",STYLE=MODELESS]", ErpHost.Commands.Last());
+
+                // A trader's related jobs are listed when its row is clicked, and none for a trader without jobs.
+                Func<string, int> clickRow = name =>
+                {
+                    DataGridViewRow row = popup.dataGridViewTraders.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name);
+                    var cell = popup.dataGridViewTraders.GetCellDisplayRectangle(0, row.Index, false);
+                    Harness.Raise(popup, "dataGridViewTraders_MouseClick", popup.dataGridViewTraders, new MouseEventArgs(MouseButtons.Left, 1, cell.X + 2, cell.Y + 2, 0));
+                    return ((ToolStripMenuItem)popup.dataGridViewTraders.ContextMenuStrip.Items["toolStripMenuRefJobs"]).DropDownItems.Count;
+                };
+                Assert.Equal(1, clickRow("Alpha SA"));
+                Assert.Equal(0, clickRow("Beta SA"));
 
                 Harness.Raise(popup, "lblLineStatus_DoubleClick", popup.lblLineStatus, EventArgs.Empty);
                 Assert.Contains("CallState  :Connected", Clipboard.GetText());
@@ -205,6 +225,27 @@ namespace Tests
 
                 Harness.WaitUntil(() => Erp.Line().Addresses[0].Calls.Length == 1);
                 Assert.Equal("02101234567", Erp.Line().Addresses[0].Calls[0].CalledId);
+
+                Clipboard.SetText("Tel 210 765 4321");
+                Harness.WaitUntil(() => Harness.Balloon()?.Text == "2107654321");
+                Harness.Raise(Harness.Balloon(), "HandleMouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                Harness.WaitUntil(() => Erp.Line().Addresses[0].Calls.Length == 2);
+                Assert.Equal("02107654321", Erp.Line().Addresses[0].Calls[1].CalledId);
+            });
+        }
+
+        [Fact]
+        public void TheLastCallOfANumberIsFoundByItsNumberAndDirection()
+        {
+            Harness.OnUiThread(() =>
+            {
+                XSupport support = Erp.Start();
+                foreach (var (phone, direction, comments) in new[] { ("2109999999", 0, "Other"), ("2101234567", 1, "Out"), ("2101234567", 0, "In") })
+                    Erp.Insert(support, "SOACTION", "COMPANY, VARCHAR02, ACTTYPE, COMMENTS", 1000, phone, direction, comments);
+
+                SCall found = new CallHistoryService().FindLastCallByPhoneAndDirection("2101234567", PbxConnector.Connector.CallDirection.In);
+
+                Assert.Equal(("In", "2101234567"), (found.Subject, found.TraderPhone));
             });
         }
 

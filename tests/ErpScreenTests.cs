@@ -52,6 +52,7 @@ namespace Tests
                 Erp.Licensed();
                 int action = Erp.Insert(support, "SOACTION", "COMPANY, VARCHAR02", 1000, "2101234567,6971234567");
                 int blank = Erp.Insert(support, "SOACTION", "COMPANY", 1000);
+                int four = Erp.Insert(support, "SOACTION", "COMPANY, VARCHAR02", 1000, "21,22,23,24");
 
                 int screen = ErpHost.OpenScreen(support.Handle, "SOCALL", out int attached);
                 var control = (UserCallControl)ErpHost.InsertedControls(screen).Single().Value;
@@ -66,6 +67,13 @@ namespace Tests
                 Assert.Equal("06971234567", Erp.Line().Addresses[0].Calls.Single().CalledId);
                 control.callButton.PerformClick();
                 Assert.Equal(2, Erp.Line().Addresses[0].Calls.Length);
+
+                ErpHost.Locate(screen, four);
+                Assert.Equal(new[] { "21", "22", "23" }, Menu(control));
+                screen = ErpHost.OpenScreen(support.Handle, "SOTASK", out attached);
+                control = (UserCallControl)ErpHost.InsertedControls(screen).Single().Value;
+                ErpHost.Locate(screen, four);
+                Assert.Equal(new[] { "21", "22", "23" }, Menu(control));
             });
         }
 
@@ -109,9 +117,8 @@ namespace Tests
                 ((Button)form.Controls["buttonΟΚ"]).PerformClick();
                 Assert.Contains("Δεν υπάρχουνε περιγραφές στα ονόματα", Harness.Messages);
                 Assert.Equal(0, support.GetSQLDataSet("SELECT * FROM PRSN").Count);
+                Assert.True(form.Visible);
 
-                form = new FrmAddContact(startup, "2109999999", alpha, startup.monitor[0]);
-                form.Show();
                 form.Controls["textBoxName"].Text = "Nikos";
                 form.Controls["textBoxSurName"].Text = "Papas";
                 form.Controls["textBoxMobile"].Text = "6971234567";
@@ -125,6 +132,7 @@ namespace Tests
                 Assert.Equal(alpha, Convert.ToInt32(support.SQL("SELECT TRDR FROM TRDPRSN WHERE PRSN = :1", prsn)));
                 Assert.Equal("PRSNOUT[AUTOLOCATE=" + prsn + ",STYLE=MODELESS]", ErpHost.Commands.Last());
                 Assert.Equal("2109999999\nNikos Papas", startup.monitor[0].lblTrader.Text);
+                Assert.True(form.IsDisposed);
             });
         }
     }

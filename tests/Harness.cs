@@ -217,12 +217,12 @@ namespace Tests
         /// <summary>
         /// A company whose PC has a station on the line given, started; the tables come from a first start.
         /// </summary>
-        public static XSupport Start(string line = "201", string accessCode = "0")
+        public static XSupport Start(string line = "201", string accessCode = "0", int abands = 0)
         {
             string xco = NewCompany();
             XSupport support = LogIn(xco);
             support.ExecuteSQL("INSERT INTO CCCPBXEXT(PC, EXT, ACCESSCODE, ABANDS, MONITOR) VALUES(:1, :2, :3, :4, :5)",
-                Environment.MachineName, line, accessCode, 0, 0);
+                Environment.MachineName, line, accessCode, abands, 0);
             return LogIn(xco);
         }
 

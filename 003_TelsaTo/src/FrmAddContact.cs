@@ -73,14 +73,14 @@ namespace TelsaTo
 
                 int res = _s.XSupport.ExecS1Command(strCommand, null);
 
-
+                // The form closes once the save succeeded; after an error it stays open, keeping
+                // what was typed, so that it can be corrected.
+                Close();
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
             }
-            // The form closes whether the save succeeded or failed.
-            Close();
         }
 
         private void FrmAddContact_Load(object sender, EventArgs e)

@@ -620,6 +620,8 @@ namespace TelsaTo
                 {
                     CreateRefJobsToolStrip(tradersel);
                 }
+                else
+                    toolStripMenuRefJobs.DropDownItems.Clear();
                 if (tradersel.ForeColorVal != 0)
                 {
 

@@ -31,10 +31,10 @@ namespace TelsaTo
             userCallControl.cms.Items[1].Text = "";
             userCallControl.cms.Items[2].Text = "";
             int i = 0;
-            // The menu has three entries, so a value with more than three comma-separated numbers
-            // would index past them.
+            // The menu has three entries, so numbers past the third are not listed.
             foreach (string phone in phones)
             {
+                if (i == userCallControl.cms.Items.Count) break;
                 userCallControl.cms.Items[i].Text = phone;
                 i++;
             }

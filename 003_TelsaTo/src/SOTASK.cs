@@ -22,7 +22,7 @@ namespace TelsaTo
         {
             button.Text = "Κάλεσε στο " + calls.Current["VARCHAR02"];
             // Comma-separated numbers fill the menu in order; at most three fit, e.g. "A,B" fills
-            // entries one and two.
+            // entries one and two, and numbers past the third are not listed.
             string[] phones = (calls.Current["VARCHAR02"]).ToString().Split(new char[] { ',' });
             userCallControl.cms.Items[0].Text = "";
             userCallControl.cms.Items[1].Text = "";
@@ -30,6 +30,7 @@ namespace TelsaTo
             int i = 0;
             foreach (string phone in phones)
             {
+                if (i == userCallControl.cms.Items.Count) break;
                 userCallControl.cms.Items[i].Text = phone;
                 i++;
             }

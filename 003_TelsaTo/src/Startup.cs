@@ -162,7 +162,7 @@ namespace TelsaTo
                 {
                     numToCallFromTheBallun = numToCallFromTheBallun.Replace(' ', '-');
                     pbxConnector.MakeCall(numToCallFromTheBallun);
-                    numToCallFromTheBallun = "";
+                    numToCallFromTheBallun = "error";
                     Clipboard.Clear();
                     
                 }
@@ -189,10 +189,10 @@ namespace TelsaTo
                     result = result.Replace(".", "");
                     result = result.Replace("-", "");
                     result = result.Replace(",", "");
-                    numToCallFromTheBallun = result;
                     if (formDebug.Visible) formDebug.textBoxDebug.Text += "---------------------------- " + Environment.NewLine + "Pop Up Ballon " + Environment.NewLine + " ----------------------------\r" + Environment.NewLine;
                     var pattern = new Regex("[^0-9]+");
                     result = pattern.Replace(result, "");
+                    numToCallFromTheBallun = result;
 
                     if (!string.IsNullOrEmpty(appValues.CliboardDialFilter))
                     {
@@ -521,7 +521,7 @@ namespace TelsaTo
 
         private int GetEmptySlot()
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < monitor.Count; i++)
             {
                 if (monitor[i].lblLineStatus.Text == "Idle" || monitor[i].lblLineStatus.Text == "Disconnected")
                     return i;
@@ -590,8 +590,8 @@ namespace TelsaTo
                 try
                 {
                     this.Log("InsertCall " + sCall.TraderPhone);
-                    // don't create any Call Record for aband outbounds.
-                    if (sCall.StartTime.Year == 1)
+                    // don't create any Call Record for calls never answered, but for inbound ones when abandoned calls are kept.
+                    if (sCall.StartTime.Year == 1 && !(sCall.Dir == (int)CallDirection.In && Abands))
                         return 0;
 
                     var soCrmCall = s1.XSupport.CreateModule(appValues.CrmCallObj);
@@ -818,7 +818,7 @@ namespace TelsaTo
                     notify.ShowBalloonTip(100, "Error Καταχώρηση κλήσης", ex.Message, ToolTipIcon.Info);
                 }
             }
-            return 0;
+            return sCall.SoCallID;
         }
 
        

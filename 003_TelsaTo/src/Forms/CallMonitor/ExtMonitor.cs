@@ -38,6 +38,7 @@ namespace TelsaTo.Forms.CallMonitor
                         {
                             MonitorLines.Remove(monitorLine);
                             Controls.Remove(monitorLine);
+                            monitorLine.Dispose();
                             // Lays out the remaining lines again; with none left it returns early
                             // and the form keeps its last size.
                             RefreshCalls();

@@ -19,7 +19,7 @@ namespace TelsaTo.Services.Helpers
         /// </summary>
         public SCall FindLastCallByPhoneAndDirection(string phone, PbxConnector.Connector.CallDirection callDirection)
         {
-            XTable ClosedCalls = xSupport.GetSQLDataSet("select * from soaction where VARCHAR02 like '%:1%' and ACTTYPE=:2");
+            XTable ClosedCalls = xSupport.GetSQLDataSet("select * from soaction where VARCHAR02 like :1 and ACTTYPE=:2", "%" + phone + "%", (int)callDirection);
             
             SCall result = new SCall();
             if (ClosedCalls.Count > 0)
