@@ -291,35 +291,37 @@ namespace TapiConnector
             if (e.Call.CallReason == CallReasons.Transfer)
             {
                 lock (callStateEventArgs)
-                if (e.Call.Tag != null && (Guid)e.Call.Tag != Guid.Empty)
                 {
-                    PhoneCall returnEvent = InsertOrUpdateCall(new PhoneCall((Guid)e.Call.Tag)
+                    if (e.Call.Tag != null && (Guid)e.Call.Tag != Guid.Empty)
                     {
-                        CalleeId = e.Call.CalledId,
-                        CalleeName = e.Call.CalledName,
-                        CallerId = e.Call.CallerId,
-                        CallerName = e.Call.CallerName,
-                        CallOrigins = (Connector.CallOrigins)e.Call.CallOrigin,
-                        CallState = (Connector.CallState)e.Call.CallState,
-                        CallReasons = (Connector.CallReasons)e.Call.CallReason,
-                        CallType = PhoneCalls.FirstOrDefault(c => c.Guid == (Guid)e.Call.Tag)?.CallType ?? CallType.ExternalCall
-
-                    });
-
-                    if (returnEvent != null)
-                    {
-                        OnCallStatus(new CallStatus
+                        PhoneCall returnEvent = InsertOrUpdateCall(new PhoneCall((Guid)e.Call.Tag)
                         {
-                            CallerId = returnEvent.CallStateHistory.Last().CallerId,
-                            CallerName = returnEvent.CallStateHistory.Last().CallerName,
-                            CalledId = returnEvent.CallStateHistory.Last().CalleeId,
-                            CalledName = returnEvent.CallStateHistory.Last().CalleeName,
-                            CallState = returnEvent.CallStateHistory.Last().CallState,
-                            PhoneCall = returnEvent
+                            CalleeId = e.Call.CalledId,
+                            CalleeName = e.Call.CalledName,
+                            CallerId = e.Call.CallerId,
+                            CallerName = e.Call.CallerName,
+                            CallOrigins = (Connector.CallOrigins)e.Call.CallOrigin,
+                            CallState = (Connector.CallState)e.Call.CallState,
+                            CallReasons = (Connector.CallReasons)e.Call.CallReason,
+                            CallType = PhoneCalls.FirstOrDefault(c => c.Guid == (Guid)e.Call.Tag)?.CallType ?? CallType.ExternalCall
+
                         });
+
+                        if (returnEvent != null)
+                        {
+                            OnCallStatus(new CallStatus
+                            {
+                                CallerId = returnEvent.CallStateHistory.Last().CallerId,
+                                CallerName = returnEvent.CallStateHistory.Last().CallerName,
+                                CalledId = returnEvent.CallStateHistory.Last().CalleeId,
+                                CalledName = returnEvent.CallStateHistory.Last().CalleeName,
+                                CallState = returnEvent.CallStateHistory.Last().CallState,
+                                PhoneCall = returnEvent
+                            });
+                        }
+
+
                     }
-
-
                 }
             }
 
