@@ -46,14 +46,14 @@ namespace Tests
                 foreach (object owner in timed)
                     foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
                         (field.GetValue(owner) as System.Timers.Timer)?.Stop();
-                OnUiThread(() => timed.OfType<Startup>().ToList().ForEach(startup => startup.notify.Dispose()));
-                // The UI thread leaves its message loop, so that no window is painting while the process ends.
-                if (uiHost != null) uiHost.BeginInvoke((MethodInvoker)(() =>
+                OnUiThread(() =>
                 {
+                    timed.OfType<Startup>().ToList().ForEach(startup => startup.notify.Dispose());
+                    // The UI thread then leaves its message loop, so that no window is painting while the process ends.
                     Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Dispose());
                     Application.ExitThread();
-                }));
-                uiThread?.Join(5000);
+                });
+                uiThread.Join(5000);
             };
         }
 
